@@ -1,0 +1,45 @@
+using System.Net.Http;
+using Velocity.Shared.ProxyCredentials;
+
+namespace Velocity.Shared.Services
+{
+    /// <summary>
+    /// Creates <see cref="HttpClient"/> instances which authenticate against proxies.
+    /// </summary>
+    public class HttpClientFactory : IHttpClientFactory
+    {
+        private readonly IProxyCredentialService _pcs;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="HttpClientFactory"/> class.
+        /// </summary>
+        /// <param name="pcs">The proxy credential service.</param>
+        public HttpClientFactory(IProxyCredentialService pcs)
+        {
+            _pcs = pcs;
+        }
+
+        /// <summary>
+        /// <see cref="IHttpClientFactory.Create()" />
+        /// </summary>
+        public HttpClient Create ()
+        {
+            // Every request passes through the proxy-authenticating handler, which wraps a plain
+            // HttpClientHandler.
+            return new HttpClient(new ProxyAuthenticatingMessageHandler(new HttpClientHandler(), _pcs));
+        }
+
+        /// <summary>
+        /// <see cref="IHttpClientFactory.Create(HttpClientOptions)" />
+        /// </summary>
+        public HttpClient Create (HttpClientOptions options)
+        {
+            // Only AllowAutoRedirect is copied from options; all other handler settings keep their
+            // defaults.
+            return new HttpClient (new ProxyAuthenticatingMessageHandler (new HttpClientHandler ()
+            {
+                AllowAutoRedirect = options.AllowAutoRedirect,
+            }, _pcs));
+        }
+    }
+}

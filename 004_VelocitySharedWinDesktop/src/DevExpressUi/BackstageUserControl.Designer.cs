@@ -1,0 +1,16 @@
+namespace Velocity.Shared.WinDesktop.DevExpressUi {
+    partial class BackstageUserControl {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing) {
+            if (disposing && (components != null)) {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent() {
+            components = new System.ComponentModel.Container();
+        }
+    }
+}
