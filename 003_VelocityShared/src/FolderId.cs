@@ -7,6 +7,11 @@ namespace Velocity.Shared
     {
         Resources,
         UserData,
-        DefaultDocset
+        DefaultDocset,
+        Docsets = DefaultDocset,
+        Local = UserData,
+        Home = UserData,
+        User = UserData,
+        Logs = UserData
     }
 }

@@ -136,7 +136,7 @@ namespace Velocity.Shared.Services
                     rootFolder, CreationCollisionOption.OpenIfExists);
 
                 IFile file = await _folderService.GetFileFromPathAsync (pathName);
-                using (Stream fileStream = await file.OpenAsync (FileAccess.Read)) {
+                using (Stream fileStream = await file.OpenAsync (PCLStorage.FileAccess.Read)) {
                     await _extractService.ExtractAsync (fileStream, installFolder, progress);
                 }
 
@@ -167,7 +167,7 @@ namespace Velocity.Shared.Services
                 IFolder installFolder = await _folderService.GetOrCreateFolderFromPathAsync (installPath);
                 
                 IFile file = await _folderService.GetFileFromPathAsync (pathName);
-                using (Stream fileStream = await file.OpenAsync (FileAccess.Read)) {
+                using (Stream fileStream = await file.OpenAsync (PCLStorage.FileAccess.Read)) {
                     await _extractService.ExtractAsync (fileStream, installFolder, progress);
                 }
             }

@@ -57,7 +57,7 @@ namespace Velocity.Shared.Services
 				return existingActivity;
 			}
 
-			var tcs = new TaskCompletionSource();
+			var tcs = new TaskCompletionSource<object>();
 			var activity = new InstallingDocsetActivity(tcs.Task);
 			// Registered before the loop starts so that a concurrent request for this docset finds
 			// this entry.
@@ -71,7 +71,7 @@ namespace Velocity.Shared.Services
 			var task = this.InstallActivityLoop(installationState, activity);
 			// The activity task completes whether the loop succeeds or faults, so waiters are
 			// never left hanging; a failure is not reported through it.
-			task.ContinueWith(_ => tcs.TrySetResult());
+			task.ContinueWith(_ => tcs.TrySetResult(null));
 
 			return activity;
 		}
@@ -236,7 +236,7 @@ namespace Velocity.Shared.Services
 
 			// Save icon to same location as documents
 			var iconFile = await installFolder.CreateFileAsync(name, CreationCollisionOption.ReplaceExisting);
-			using (var stream = await iconFile.OpenAsync(FileAccess.ReadAndWrite))
+			using (var stream = await iconFile.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
 			{
 				stream.Write(icon, 0, icon.Length);
 			}

@@ -32,7 +32,7 @@ namespace Velocity.Shared.Services
         /// Set only while a check is running, so CheckForUpdatesWaitAsync can hand out the
         /// in-flight task; null means no check is in progress.
         /// </summary>
-        private TaskCompletionSource _tcsCheckForUpdates;
+        private TaskCompletionSource<object> _tcsCheckForUpdates;
 
         /// <summary>
         /// Created only after the docsets manager has loaded; while it is null, changing AutoUpdate
@@ -117,7 +117,7 @@ namespace Velocity.Shared.Services
         {
             // A check that starts while another is running replaces this field, so waiters see
             // only the newest check.
-            _tcsCheckForUpdates = new TaskCompletionSource();
+            _tcsCheckForUpdates = new TaskCompletionSource<object>();
 
             try
             {
@@ -144,7 +144,7 @@ namespace Velocity.Shared.Services
             {
                 // This runs even when a check throws, so callers waiting on
                 // CheckForUpdatesWaitAsync are always released.
-                _tcsCheckForUpdates.SetResult();
+                _tcsCheckForUpdates.SetResult(null);
                 _tcsCheckForUpdates = null;
             }
         }

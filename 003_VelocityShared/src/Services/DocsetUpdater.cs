@@ -63,7 +63,7 @@ namespace Velocity.Shared.Services {
             }
 
             // Create completion source
-            var completionSrc = new TaskCompletionSource();
+            var completionSrc = new TaskCompletionSource<object>();
 
             // Create new activity
             var task = completionSrc.Task;
@@ -80,7 +80,7 @@ namespace Velocity.Shared.Services {
             };
 
             // Start loop
-            UpdateActivityLoop(state, activity).ContinueWith(_ => completionSrc.TrySetResult());
+            UpdateActivityLoop(state, activity).ContinueWith(_ => completionSrc.TrySetResult(null));
 
             return activity;
 		}

@@ -13,7 +13,7 @@ namespace Velocity.Shared.Services
         bool OnCheckException(Exception e);
 
         /// <summary>
-        /// Asks whether to download the described update; Snooze, Proceed or Ignore.
+        /// Asks whether to download the described update; Cancel, Accept or Decline.
         /// </summary>
         UpdateResponseType OnDownloadNeeded(UpdateInformation updateInfo);
 
@@ -33,13 +33,13 @@ namespace Velocity.Shared.Services
         /// <summary>
         /// Do nothing.
         /// </summary>
-        Snooze,
+        Cancel,
 
         /// <summary>
         /// Carry on with the download or install.
         /// </summary>
-        Proceed,
+        Accept,
 
-        Ignore
+        Decline
     }
 }

@@ -7,7 +7,10 @@ namespace Velocity.Shared.ViewModels
     {
         Available,
         Downloading,
-        Installed
+        Installed,
+        // Names the Dash add-docsets view uses.
+        IsNotInstalled = Available,
+        IsInstalled = Installed
     }
 
     /// <summary>
@@ -18,6 +21,10 @@ namespace Velocity.Shared.ViewModels
         Available,
         Downloading,
         Installing,
-        Installed
+        Installed,
+        // Names the user-contributed add-docsets view uses; a download shows as a busy Update.
+        Download = Available,
+        Update = Downloading,
+        Ready = Installed
     }
 }

@@ -16,7 +16,7 @@ using Velocity.Shared.Support.Extensions;
 
 namespace Velocity.Shared.ViewModels
 {
-	public class MainViewModel : NotifyPropertyChangedBase, IMainViewModel
+	public class MainViewModel : NotifyPropertyChangedBase, IMainViewModel, IStatusViewModel, IBackstageViewModel, IBrowserNavViewModel
 	{
 		private readonly IDocsetsManager _docsetsManager;
 		private readonly IApplicationLifetime _appLifetime;
