@@ -14,6 +14,7 @@ using DevExpress.XtraEditors;
 using Mindscape.Raygun4Net;
 using Serilog;
 using Velocity.Cef;
+using Velocity.CefProcess;
 using Velocity.Shared;
 using Velocity.Shared.Framework;
 using Velocity.Shared.Services;
