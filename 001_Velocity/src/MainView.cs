@@ -67,6 +67,8 @@ namespace Velocity
             _docsetsManager = docsetsManager;
             _cefWebBrowserFactory = cefWebBrowserFactory;
             InitializeComponent();
+            // Windows scales the form (ScaleControl) in InitializeComponent even at factor 1; Mono skips it then.
+            if (_dpiScaleService.ScalePixel(1) == 0) Scale(new SizeF(1, 1));
 
             barAndDockingController.PropertiesBar.ScaleIcons = false;
             barAndDockingController.PropertiesRibbon.ScaleIcons = true;

@@ -14,6 +14,8 @@ namespace Velocity
             // A second launch is routed to OnStartupNextInstance in the first process instead of
             // starting again.
             IsSingleInstance = true;
+            // The UI thread's context that UiThread.Initialize captures; Mono's application base does not install it.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
 
             // HACK: This enables an already running app to show the current
             // window when the user tries to run it a second time.

@@ -141,24 +141,25 @@ namespace PCLStorage
 		}
 	}
 
+	// Like the library, the file helpers continue off the caller's context, so a UI thread may block on them.
 	public static class FileExtensions
 	{
 		public static async Task<string> ReadAllTextAsync(this IFile file)
 		{
-			using (var reader = new StreamReader(await file.OpenAsync(FileAccess.Read)))
+			using (var reader = new StreamReader(await file.OpenAsync(FileAccess.Read).ConfigureAwait(false)))
 			{
-				return await reader.ReadToEndAsync();
+				return await reader.ReadToEndAsync().ConfigureAwait(false);
 			}
 		}
 
 		public static async Task WriteAllTextAsync(this IFile file, string contents)
 		{
-			using (Stream stream = await file.OpenAsync(FileAccess.ReadAndWrite))
+			using (Stream stream = await file.OpenAsync(FileAccess.ReadAndWrite).ConfigureAwait(false))
 			{
 				stream.SetLength(0);
 				using (var writer = new StreamWriter(stream))
 				{
-					await writer.WriteAsync(contents);
+					await writer.WriteAsync(contents).ConfigureAwait(false);
 				}
 			}
 		}

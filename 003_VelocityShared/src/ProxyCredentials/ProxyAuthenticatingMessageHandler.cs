@@ -55,9 +55,21 @@ namespace Velocity.Shared.ProxyCredentials
 			while (true) {
 				try {
 					HttpResponseMessage response = await base.SendAsync (request, cancellationToken);
+					// Mono's handler returns a 407 as a response instead of throwing: it takes the same turns.
+					if (response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired) {
+						retry = await SetProxyCredentialsAsync (request.RequestUri, response.Headers.ProxyAuthenticate.ToString (), cancellationToken, retry);
+						if (retry)
+							attempts++;
+						if (attempts > 3) {
+							_attemptingCredentials = false;
+							return response;
+						}
+						response.Dispose ();
+						continue;
+					}
 					// A successful retry confirms only user-entered credentials, and clears the
 					// in-progress flag.
-					if (retry && _attemptedCredentials != null)
+					if (retry)
 						await SaveCredentialsAsync ();
 					return response;
 				} catch (HttpRequestException ex) {
@@ -72,12 +84,14 @@ namespace Velocity.Shared.ProxyCredentials
 						
 					// A false result means another request is already trying credentials, so
 					// attempts stays the same and the request loops again.
-					retry = await SetProxyCredentialsAsync (resp, cancellationToken, retry);
+					retry = await SetProxyCredentialsAsync (resp.ResponseUri, resp.Headers ["Proxy-Authenticate"], cancellationToken, retry);
 					if (retry)
 						attempts++;
-					// Rethrows after the fourth credential retry also fails.
-					if (attempts > 3)
+					// Rethrows after the fourth credential retry also fails; other requests may ask again.
+					if (attempts > 3) {
+						_attemptingCredentials = false;
 						throw;
+					}
 				}
 			}
 
@@ -93,7 +107,7 @@ namespace Velocity.Shared.ProxyCredentials
 			}
 		}
 
-		private async Task<bool> SetProxyCredentialsAsync (WebResponse response, CancellationToken ct, bool attemptee)
+		private async Task<bool> SetProxyCredentialsAsync (Uri uri, string proxyAuthenticate, CancellationToken ct, bool attemptee)
 		{
 			using (await GetCredsLock.LockAsync()) {
 			
@@ -103,7 +117,7 @@ namespace Velocity.Shared.ProxyCredentials
 					return false;
 				_attemptedCredentials = null;
 				var proxy = WebRequest.DefaultWebProxy;
-				var host = proxy.GetProxy (response.ResponseUri).Host;
+				var host = proxy.GetProxy (uri).Host;
 
 				ICredentials cred;
 				if (!_triedDefaultCredentials) {
@@ -115,7 +129,7 @@ namespace Velocity.Shared.ProxyCredentials
 				if (cred == null) {
 					// Reads the realm from the Proxy-Authenticate header to show in the prompt; it
 					// is empty when there is no match.
-					var m = Regex.Match (response.Headers ["Proxy-Authenticate"] ?? "", ".* realm=\"(.*?)\"");
+					var m = Regex.Match (proxyAuthenticate ?? "", ".* realm=\"(.*?)\"");
 					var realm = m.Success ? m.Groups [1].Value : "";
 					var result = _pcs.GetFromUser (host, realm);
 					if (result.Cancelled) {

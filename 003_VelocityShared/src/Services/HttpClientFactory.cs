@@ -1,3 +1,5 @@
+using System;
+using System.Net;
 using System.Net.Http;
 using Velocity.Shared.ProxyCredentials;
 
@@ -26,7 +28,7 @@ namespace Velocity.Shared.Services
         {
             // Every request passes through the proxy-authenticating handler, which wraps a plain
             // HttpClientHandler.
-            return new HttpClient(new ProxyAuthenticatingMessageHandler(new HttpClientHandler(), _pcs));
+            return new HttpClient(new ProxyAuthenticatingMessageHandler(new HttpClientHandler() { Proxy = new DefaultProxy() }, _pcs));
         }
 
         /// <summary>
@@ -39,7 +41,28 @@ namespace Velocity.Shared.Services
             return new HttpClient (new ProxyAuthenticatingMessageHandler (new HttpClientHandler ()
             {
                 AllowAutoRedirect = options.AllowAutoRedirect,
+                Proxy = new DefaultProxy(),
             }, _pcs));
+        }
+
+        /// <summary>
+        /// <see cref="WebRequest.DefaultWebProxy"/>, with the credentials it holds at each request: the proxy
+        /// whose credentials <see cref="ProxyAuthenticatingMessageHandler"/> sets. (Mono's HttpClientHandler
+        /// otherwise takes its proxy from http_proxy alone, and reads the proxy's credentials once.)
+        /// </summary>
+        private class DefaultProxy : IWebProxy, ICredentials
+        {
+            public ICredentials Credentials
+            {
+                get { return this; }
+                set { WebRequest.DefaultWebProxy.Credentials = value; }
+            }
+
+            public Uri GetProxy(Uri destination) => WebRequest.DefaultWebProxy.GetProxy(destination);
+
+            public bool IsBypassed(Uri host) => WebRequest.DefaultWebProxy.IsBypassed(host);
+
+            public NetworkCredential GetCredential(Uri uri, string authType) => WebRequest.DefaultWebProxy.Credentials?.GetCredential(uri, authType);
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using Velocity.Shared.Framework;
-using Velocity.Shared.Util;
+using Velocity.Shared.Services;
 
 namespace Velocity.Shared.WinDesktop.Services
 {

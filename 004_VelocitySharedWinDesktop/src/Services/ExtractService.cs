@@ -9,7 +9,7 @@ using Velocity.Shared.Services;
 namespace Velocity.Shared.WinDesktop.Services {
     public class ExtractService : IExtractService {
         private const char TarPathSeparator = '/';
-        private static readonly string ResourcesPath = @"Contents\Resources".Replace(Path.DirectorySeparatorChar,
+        private static readonly string ResourcesPath = @"Contents\Resources".Replace('\\',
                 TarPathSeparator);
 
         private readonly IResourceFileStrategy _rfs;

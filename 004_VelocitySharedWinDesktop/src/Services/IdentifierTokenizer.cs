@@ -1,17 +1,17 @@
 using System;
 using System.IO;
 using Lucene.Net.Analysis;
-using Lucene.Net.Analysis.Tokenattributes;
+using ICharTermAttribute = Lucene.Net.Analysis.TokenAttributes.ICharTermAttribute;
 using Lucene.Net.Util;
 
 namespace Velocity.Shared.WinDesktop.Services {
-	public class IdentifierTokenizer : Tokenizer {
-		private readonly ITermAttribute _termAttr;
+	public sealed class IdentifierTokenizer : Tokenizer {
+		private readonly ICharTermAttribute _termAttr;
 		private readonly char[] _buffer = new char[255];
 
 		public IdentifierTokenizer(TextReader input)
 			: base(input) {
-			_termAttr = AddAttribute<ITermAttribute>();
+			_termAttr = AddAttribute<ICharTermAttribute>();
 		}
 
 		/// <summary>
@@ -19,10 +19,11 @@ namespace Velocity.Shared.WinDesktop.Services {
 		/// capitals and at '_', ' ' and ':', so "getFoo_bar" gives get, foo, bar.
 		/// </summary>
 		public override bool IncrementToken() {
-			var ch = (char)input.Peek();
+			ClearAttributes();
+			var ch = (char)m_input.Peek();
 			while (ch != 65535 && (GetCharType(ch) & CharType.SkipChar) > 0) {
-				input.Read();
-				ch = (char)input.Peek();
+				m_input.Read();
+				ch = (char)m_input.Peek();
 			}
 
 			if (ch == 65535)
@@ -30,14 +31,14 @@ namespace Velocity.Shared.WinDesktop.Services {
 
 			var count = 0;
 			do {
-				ch = (char)input.Read();
+				ch = (char)m_input.Read();
 				// The buffer is fixed at 255 chars; a longer run without separators throws
 				// IndexOutOfRangeException.
 				_buffer[count++] = Char.ToLower(ch);
-				ch = (char)input.Peek();
+				ch = (char)m_input.Peek();
 			} while (ch != 65535 && (GetCharType(ch) & CharType.StopChar) == 0);
 
-			_termAttr.SetTermBuffer(_buffer, 0, count);
+			_termAttr.CopyBuffer(_buffer, 0, count);
 
 			return true;
 		}

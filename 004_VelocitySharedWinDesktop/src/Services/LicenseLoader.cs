@@ -2,7 +2,6 @@ using Autofac;
 using PCLStorage;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using TarCS;
 using Newtonsoft.Json;
 using System;
 using System.IO;

@@ -6,6 +6,7 @@ using System.Reactive.Disposables;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Lucene.Net.Analysis;
+using Lucene.Net.Analysis.Miscellaneous;
 using Lucene.Net.Analysis.Standard;
 using Lucene.Net.Documents;
 using Lucene.Net.Index;
@@ -36,7 +37,7 @@ namespace Velocity.Shared.WinDesktop.Services
 		/// Docsets indexed with a lower version are rebuilt by UpdateDocsetsAsync; raising this
 		/// forces a full reindex.
 		/// </summary>
-		const int IndexVersion = 4;
+		const int IndexVersion = 5;
 		readonly PerFieldAnalyzerWrapper _analyzer;
 		readonly Directory _directory;
         readonly ISubject<Tuple<int,int>> _whenDocsetIndexed = new Subject<Tuple<int,int>>();
@@ -53,10 +54,10 @@ namespace Velocity.Shared.WinDesktop.Services
 			// default clause limit.
 			BooleanQuery.MaxClauseCount = int.MaxValue;
 
-			_analyzer = new PerFieldAnalyzerWrapper(new StandardAnalyzer(Lucene.Net.Util.Version.LUCENE_CURRENT));
+			_analyzer = new PerFieldAnalyzerWrapper(new StandardAnalyzer(LuceneVersion.LUCENE_48),
 			// Entry names use their own analyzer; ParseQuery tokenizes searches with the same
 			// field so query terms match indexed terms.
-			_analyzer.AddAnalyzer("Name", new IdentifierAnalyzer());
+				new Dictionary<string, Analyzer> { { "Name", new IdentifierAnalyzer() } });
 
 			var indexFolder = folderService.GetFolder(FolderId.Home);
 			var indexPath = Path.Combine(indexFolder.Path, "Index");
@@ -177,11 +178,11 @@ namespace Velocity.Shared.WinDesktop.Services
 			foreach (var item in items)
 			{
 				var doc = new Document();
-				doc.Add(new Field("Name", item.Item3.Name, Field.Store.YES, Field.Index.ANALYZED));
-				doc.Add(new NumericField("DocsetKey", Field.Store.YES, true).SetIntValue(item.Item1.Key));
-				doc.Add(new Field("EntryType", item.Item2.EntryType, Field.Store.YES, Field.Index.NO));
-				doc.Add(new Field("Path", item.Item3.Path, Field.Store.YES, Field.Index.NO));
-				indexWriter.AddDocument(doc, _analyzer);
+				doc.Add(new TextField("Name", item.Item3.Name, Field.Store.YES));
+				doc.Add(new Int32Field("DocsetKey", item.Item1.Key, Field.Store.YES));
+				doc.Add(new StoredField("EntryType", item.Item2.EntryType));
+				doc.Add(new StoredField("Path", item.Item3.Path));
+				indexWriter.AddDocument(doc);
 			}
 
             // Reports the docset as indexed at the current version, e.g. (12, 4).
@@ -190,8 +191,8 @@ namespace Velocity.Shared.WinDesktop.Services
 
 		void RemoveDocset(IndexWriter indexWriter, int key)
 		{
-			// The key must be prefix-coded to match the NumericField term written in AddDocset.
-			indexWriter.DeleteDocuments(new TermQuery(new Term("DocsetKey", NumericUtils.IntToPrefixCoded(key))));
+			// The key is matched as a numeric range of one value, like the Int32Field written in AddDocset.
+			indexWriter.DeleteDocuments(NumericRangeQuery.NewInt32Range("DocsetKey", key, key, true, true));
             // Version 0 means the docset is no longer in the index.
             _whenDocsetIndexed.OnNext(Tuple.Create(key, 0));
 		}
@@ -212,7 +213,7 @@ namespace Velocity.Shared.WinDesktop.Services
 				if (_indexWriter != null)
 					return _writerDisposable.GetDisposable();
 
-				_indexWriter = new IndexWriter(_directory, _analyzer, new IndexWriter.MaxFieldLength(25000));
+				_indexWriter = new IndexWriter(_directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, new LimitTokenCountAnalyzer(_analyzer, 25000)));
 					var WriterDisposable = _writerDisposable = new RefCountDisposable(Disposable.Create(() =>
 				{
 					lock (_writerLock)
@@ -239,14 +240,14 @@ namespace Velocity.Shared.WinDesktop.Services
 
 		IEnumerable<Query> ParseQuery(string query)
 		{
-			using (var tokenStream = _analyzer.TokenStream("Name", new StringReader(query)))
+			using (var tokenStream = _analyzer.GetTokenStream("Name", new StringReader(query)))
 			{
 				tokenStream.Reset();
 				while (tokenStream.IncrementToken())
 				{
-					var termAttribute = tokenStream.GetAttribute<Lucene.Net.Analysis.Tokenattributes.ITermAttribute>();
+					var termAttribute = tokenStream.GetAttribute<Lucene.Net.Analysis.TokenAttributes.ICharTermAttribute>();
 
-					var term = new Term("Name", termAttribute.Term);
+					var term = new Term("Name", termAttribute.ToString());
 					yield return new TermQuery(term);
 				}
 				tokenStream.End();
@@ -265,8 +266,9 @@ namespace Velocity.Shared.WinDesktop.Services
 
 			var docsetMap = docsetList.ToDictionary(a => a.Key);
 
-			using (var searcher = new IndexSearcher(_directory, readOnly: true))
+			using (var reader = DirectoryReader.Open(_directory))
 			{
+				var searcher = new IndexSearcher(reader);
 				var query = new BooleanQuery();
 				foreach (var subQuery in ParseQuery(searchRequest.Search))
 					query.Add(subQuery, Occur.SHOULD);

@@ -73,7 +73,7 @@ namespace Velocity.Shared.WinDesktop.Services
 		{
 			var result = _viewManager.ShowModalView<UpdateNotifyViewModel>(() => _updateNotifyVmFactory(updateInfo));
 			// Any result other than Yes, including closing the dialog, counts as a decline.
-			return result == System.Windows.Forms.DialogResult.Yes ? UpdateResponseType.Accept : UpdateResponseType.Decline;
+			return result == (int)System.Windows.Forms.DialogResult.Yes ? UpdateResponseType.Accept : UpdateResponseType.Decline;
 		}
 
 		static UpdateResponseType AskUserToInstall(UpdateInformation updateInfo)
