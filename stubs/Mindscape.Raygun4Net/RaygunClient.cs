@@ -9,11 +9,8 @@ namespace Mindscape.Raygun4Net
 {
     public class RaygunClient
     {
-        private readonly string _apiKey;
-
         public RaygunClient(string apiKey)
         {
-            _apiKey = apiKey;
         }
 
         public void Send(Exception exception, IList<string> tags, IDictionary userCustomData)

@@ -1,7 +1,8 @@
 /*
  * Stand-in for the Windows user32.dll and shcore.dll functions declared in
  * Velocity.Shared.WinDesktop.Native.User32 and Shcore, for Mono on X11.
- * Mono loads it in place of user32.dll/shcore.dll through a <dllmap> in the program's config.
+ * Mono loads it in place of user32.dll/shcore.dll through the <dllmap> in
+ * Velocity.Shared.WinDesktop.dll.config.
  *
  * - RegisterHotKey, AllowSetForegroundWindow: accepted; X11 has no global hot keys and no
  *   foreground permission.
@@ -13,22 +14,63 @@
  * - SendMessage: a wheel message is handed to the window as a message Mono's X11 driver posts to
  *   itself (a "_SWF_PostMessageAtom" client message), so it arrives at that control through the
  *   message loop; other messages (WM_SETREDRAW) have no X11 counterpart and do nothing.
+ *
+ * libX11 is opened at run time (Mono's WinForms has it loaded already), so building needs only a
+ * C compiler; the few Xlib types used are declared below as Xlib lays them out.
  */
+#include <dlfcn.h>
 #include <string.h>
-#include <X11/Xlib.h>
 
 #define WM_MOUSEWHEEL 0x020A
 #define WM_MOUSEHWHEEL 0x020E
+#define CLIENT_MESSAGE 33
 
 typedef struct { int x; int y; } POINT;
+typedef struct _XDisplay Display;
+typedef unsigned long Window;
+typedef unsigned long Atom;
 
-static Display *display;
+typedef struct {
+	int type;
+	unsigned long serial;
+	int send_event;
+	Display *display;
+	Window window;
+	Atom message_type;
+	int format;
+	long l[5];
+} XClientMessageEvent;
+
+typedef union {
+	int type;
+	XClientMessageEvent xclient;
+	long pad[24];
+} XEvent;
+
+static struct {
+	Display *display;
+	Window (*DefaultRootWindow)(Display *);
+	int (*QueryPointer)(Display *, Window, Window *, Window *, int *, int *, int *, int *, unsigned int *);
+	Atom (*InternAtom)(Display *, const char *, int);
+	int (*SendEvent)(Display *, Window, int, long, XEvent *);
+	int (*Flush)(Display *);
+} x;
 
 static Display *get_display(void)
 {
-	if (display == NULL)
-		display = XOpenDisplay(NULL);
-	return display;
+	void *lib;
+	Display *(*open_display)(const char *);
+
+	if (x.display == NULL && (lib = dlopen("libX11.so.6", RTLD_NOW)) != NULL) {
+		x.DefaultRootWindow = dlsym(lib, "XDefaultRootWindow");
+		x.QueryPointer = dlsym(lib, "XQueryPointer");
+		x.InternAtom = dlsym(lib, "XInternAtom");
+		x.SendEvent = dlsym(lib, "XSendEvent");
+		x.Flush = dlsym(lib, "XFlush");
+		open_display = dlsym(lib, "XOpenDisplay");
+		x.display = open_display(NULL);
+	}
+	return x.display;
 }
 
 int RegisterHotKey(void *hwnd, int id, unsigned int modifiers, unsigned int vk)
@@ -56,18 +98,18 @@ int GetDpiForMonitor(void *monitor, int dpi_type, unsigned int *dpi_x, unsigned 
 void *WindowFromPoint(POINT point)
 {
 	Display *d = get_display();
-	Window window, root, child;
-	int root_x, root_y, x, y;
+	Window root_window, window, root, child;
+	int root_x, root_y, win_x, win_y;
 	unsigned int mask;
 
 	if (d == NULL)
 		return NULL;
 
-	window = DefaultRootWindow(d);
-	while (XQueryPointer(d, window, &root, &child, &root_x, &root_y, &x, &y, &mask) && child != None)
+	root_window = window = x.DefaultRootWindow(d);
+	while (x.QueryPointer(d, window, &root, &child, &root_x, &root_y, &win_x, &win_y, &mask) && child != 0)
 		window = child;
 
-	return window == DefaultRootWindow(d) ? NULL : (void *)window;
+	return window == root_window ? NULL : (void *)window;
 }
 
 long SendMessage(void *hwnd, unsigned int msg, long wparam, long lparam)
@@ -79,15 +121,15 @@ long SendMessage(void *hwnd, unsigned int msg, long wparam, long lparam)
 		return 0;
 
 	memset(&event, 0, sizeof event);
-	event.xclient.type = ClientMessage;
+	event.xclient.type = CLIENT_MESSAGE;
 	event.xclient.window = (Window)hwnd;
-	event.xclient.message_type = XInternAtom(d, "_SWF_PostMessageAtom", False);
+	event.xclient.message_type = x.InternAtom(d, "_SWF_PostMessageAtom", 0);
 	event.xclient.format = 32;
-	event.xclient.data.l[0] = (long)hwnd;
-	event.xclient.data.l[1] = msg;
-	event.xclient.data.l[2] = wparam;
-	event.xclient.data.l[3] = lparam;
-	XSendEvent(d, (Window)hwnd, False, NoEventMask, &event);
-	XFlush(d);
+	event.xclient.l[0] = (long)hwnd;
+	event.xclient.l[1] = msg;
+	event.xclient.l[2] = wparam;
+	event.xclient.l[3] = lparam;
+	x.SendEvent(d, (Window)hwnd, 0, 0, &event);
+	x.Flush(d);
 	return 0;
 }
