@@ -53,5 +53,6 @@ others() {
 	done
 	return 1
 }
-while others; do sleep 1; done
+# A process found in the scan may start the next one and end before the scan reaches it: look twice.
+while others || { sleep 1; others; }; do sleep 1; done
 exit "$status"

@@ -201,8 +201,10 @@ namespace Velocity
       }
     }
 
-    private static void Url(IComponentContext context, string url)
+    private static async void Url(IComponentContext context, string url)
     {
+      // The request's keywords are matched against the installed docsets, so they must be loaded.
+      await context.Resolve<IDocsetsManager>().WaitForLoad();
       context.Resolve<IMainViewModel>()
         .SetSearchRequest(new SearchUrlParser(url).Parse());
     }

@@ -182,13 +182,34 @@ namespace DevExpress.XtraBars
     {
         internal void ShowBar(Bar bar, ImageCollection images)
         {
-            var strip = new ToolStrip { Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden, CanOverflow = false };
+            var strip = new BarStrip { Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden, CanOverflow = false };
             foreach (var link in bar.LinksPersistInfo)
             {
                 if (link.BeginGroup) strip.Items.Add(new ToolStripSeparator());
-                strip.Items.Add(link.Item.CreateToolStripItem(images, link.Item.ImageIndex, false));
+                var item = link.Item.CreateToolStripItem(images, link.Item.ImageIndex, false);
+                if (link.Item is BarStaticItem staticItem) strip.FixedWidths[item] = staticItem;
+                strip.Items.Add(item);
             }
             Controls.Add(strip);
+        }
+
+        // A fixed-width static item wider than the room left is cut to that room, as the bar clips it,
+        // where a ToolStrip would drop it.
+        private sealed class BarStrip : ToolStrip
+        {
+            internal readonly Dictionary<ToolStripItem, BarStaticItem> FixedWidths = new Dictionary<ToolStripItem, BarStaticItem>();
+
+            protected override void OnLayout(LayoutEventArgs e)
+            {
+                foreach (var pair in FixedWidths.Where(p => !p.Key.AutoSize && Items.Contains(p.Key)))
+                {
+                    var room = DisplayRectangle.Width - pair.Key.Margin.Horizontal -
+                               Items.Cast<ToolStripItem>().Where(i => i != pair.Key && i.Available).Sum(i => i.Width + i.Margin.Horizontal);
+                    var width = Math.Max(0, Math.Min(pair.Value.Width, room));
+                    if (pair.Key.Width != width) pair.Key.Width = width;
+                }
+                base.OnLayout(e);
+            }
         }
     }
 

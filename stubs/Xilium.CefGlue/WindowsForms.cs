@@ -93,7 +93,7 @@ namespace Xilium.CefGlue.WindowsForms
         public string FailedUrl { get; }
     }
 
-    public class CefWebBrowser : Control
+    public class CefWebBrowser : Control, IContainerControl
     {
         private readonly DocumentView _view = new DocumentView();
         private CefWebClient _client;
@@ -105,6 +105,7 @@ namespace Xilium.CefGlue.WindowsForms
 
         public CefWebBrowser()
         {
+            SetStyle(ControlStyles.ContainerControl, true);
             _view.Dock = DockStyle.Fill;
             _view.PreviewKey = OnViewKey;
             _view.ContextMenuRequested = OnViewContextMenu;
@@ -112,6 +113,15 @@ namespace Xilium.CefGlue.WindowsForms
         }
 
         public string StartUrl { get; set; }
+
+        // The page keeps its focus to itself, as CEF's own window does: focusing it leaves the form's
+        // ActiveControl on the control that had the focus before.
+        Control IContainerControl.ActiveControl { get; set; }
+
+        bool IContainerControl.ActivateControl(Control active)
+        {
+            return true;
+        }
 
         public CefBrowser Browser { get; private set; }
 

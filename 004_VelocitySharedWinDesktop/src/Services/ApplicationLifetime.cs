@@ -39,9 +39,10 @@ namespace Velocity.Shared.WinDesktop.Services
 				_isExitPending = true;
 
                 DialogResult? result = null;
+                XtraMessageBoxForm box = null;
                 // Queued rather than run, so this method keeps polling while the modal dialog is
                 // open.
-                UiThread.Queue(() => result = new XtraMessageBoxForm()
+                UiThread.Queue(() => result = (box = new XtraMessageBoxForm())
                     .ShowMessageBoxDialog(new XtraMessageBoxArgs(null,
                         "Velocity is working on a background activity and will exit when it is complete.",
                         "Velocity", new[] {DialogResult.Cancel}, null, 0)));
@@ -53,6 +54,10 @@ namespace Velocity.Shared.WinDesktop.Services
                         return false;
                     }
                 } while (_lockCount > 0);
+
+                // Application.Exit from inside the box's modal loop ends only that loop under Mono.
+                box?.Close();
+                await Task.Delay(100);
             }
 
             Application.Exit();

@@ -237,7 +237,9 @@ namespace Velocity.Shared.WinDesktop.Services
 
 			System.Diagnostics.Process.Start(p);
 
-			System.Windows.Forms.Application.Exit();
+			// Under Mono the quit posted by the lifetime's exit is lost when the check runs inside a nested
+			// message loop (DoEvents in the main form's Shown handler), so the process is ended here.
+			Environment.Exit(0);
 		}
 		
 		private Version _appVersion;
