@@ -132,8 +132,8 @@ namespace Velocity.Tests
             using (var server = new Server(url =>
             {
                 lock (requests) requests.Add(url);
-                if (url.EndsWith("latencyTest_v2.txt")) return (200, "ok");
-                // Only london has the files; newyork and sanfrancisco fail.
+                // Only london has the files, and it is the slowest mirror, so it is asked last.
+                if (url.EndsWith("latencyTest_v2.txt")) return url.StartsWith("http://london.") ? (500, "") : (200, "ok");
                 if (!url.StartsWith("http://london.")) return (500, "");
                 return url.EndsWith("/feeds/Pebble.xml") ? (200, FeedXml) : url.EndsWith(".tgz") ? (200, "archive") : (404, "");
             }))
@@ -155,30 +155,38 @@ namespace Velocity.Tests
                 response = await provider.GetDocset(older, CancellationToken.None);
                 Assert.Equal("http://london.kapeli.com/feeds/zzz/versions/Pebble/1.0/Pebble.tgz", response.RequestMessage.RequestUri.ToString());
             }
+            Assert.Contains("http://newyork.kapeli.com/feeds/Pebble.xml", requests);
             Assert.Contains("http://newyork.kapeli.com/feeds/Pebble.tgz", requests);
         }
 
         [Fact]
-        public async Task FeedEntryHostsAreTriedInOrderAndUnreachableFeedsAreLeftOut()
+        public async Task CatalogueHostsAreTriedInOrderAndUnreachableFeedsAreLeftOut()
         {
             using (var server = new Server(url => url.Contains("/b/feeds/Pebble.xml") ? (200, FeedXml) : (404, "")))
-            using (var httpClient = new HttpClient())
             {
-                var feedService = new DashFeedService(_folders, null, new KapeliHostService());
-                var entry = new DocsetFeedEntry { Source = "Pebble.xml", Hosts = new[] { server.Url + "a", server.Url + "b" } };
+                var hosts = "[\"" + server.Url + "a\", \"" + server.Url + "b\"]";
+                File.WriteAllText(Path.Combine(_folders.GetFolder(FolderId.Resources).Path, "DashFeeds.json"),
+                    "[{\"Source\": \"Pebble.xml\", \"Hosts\": " + hosts + "}, {\"Source\": \"Other.xml\", \"Hosts\": " + hosts + "}]");
+                var feedService = new DashFeedService(_folders, new HttpClientFactory(Fake<IProxyCredentialService>()), new KapeliHostService());
 
-                var info = await feedService.GetOnlineFeedInfo(httpClient, entry);
+                var infos = (await feedService.GetOnlineFeedInfosAsync(new[] { "Pebble", "Other" })).ToList();
 
-                Assert.Equal("Pebble", info.Name);
-                Assert.Equal(2, info.Urls.Count);
-                await Assert.ThrowsAsync<AggregateException>(() => feedService.GetFeedInfo(httpClient, CancellationToken.None, "Other.xml", entry.Hosts));
+                Assert.Equal("Pebble", infos.Single().Name);
+                Assert.Equal("2.1/3", infos.Single().Version);
             }
         }
 
         // ---- SharedModule ----
 
         [Fact]
-        public void EveryRegistrationResolves()
+        public Task EveryRegistrationResolves()
+        {
+            // Off the test's synchronization context: the startables' async Start methods wait for
+            // a Load that never comes here, and xunit would wait for them.
+            return Task.Run(() => ResolveAll());
+        }
+
+        private void ResolveAll()
         {
             var builder = new ContainerBuilder();
             builder.RegisterModule<SharedModule>();

@@ -46,7 +46,7 @@ namespace Velocity.Views
 			// 
 			this._lblMessage.Location = new System.Drawing.Point(12, 12);
 			this._lblMessage.Name = "_lblMessage";
-			this._lblMessage.Size = new System.Drawing.Size(476, 26);
+			this._lblMessage.Size = new System.Drawing.Size(476, 40);
 			this._lblMessage.TabIndex = 0;
 			this._lblMessage.Text = "You are using an unlicensed trial copy of Velocity.\r\nIf you find Velocity useful, " +
 	"please purchase a license.";
