@@ -51,7 +51,8 @@ namespace Velocity.Tests
         {
             CefRuntime.Shutdown();
             Program.MainForm = null;
-            Directory.Delete(_root, true);
+            // Background work of the container may still be writing there.
+            try { Directory.Delete(_root, true); } catch (IOException) { }
         }
 
         [Fact]

@@ -42,7 +42,8 @@ namespace Velocity.Tests
 
         public void Dispose()
         {
-            Directory.Delete(_root, true);
+            // Background work of the container may still be writing there.
+            try { Directory.Delete(_root, true); } catch (IOException) { }
         }
 
         /// <summary>

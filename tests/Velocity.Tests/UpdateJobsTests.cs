@@ -29,7 +29,8 @@ namespace Velocity.Tests
 
         public void Dispose()
         {
-            Directory.Delete(_root, true);
+            // Background work of the container may still be writing there.
+            try { Directory.Delete(_root, true); } catch (IOException) { }
         }
 
         // ---- SoftwareUpdateService ----
