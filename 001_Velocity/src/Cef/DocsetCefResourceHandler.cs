@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Velocity.Shared.Services;
@@ -9,17 +8,15 @@ namespace Velocity.Cef
 {
     /// <summary>
     /// Serves http://docset.velocity/&lt;docset folder name&gt;/&lt;path&gt; from the resource file of that
-    /// docset.
+    /// docset; the buffered response is served as the internal pages' is.
     /// </summary>
-    public class DocsetCefResourceHandler : CefResourceHandler
+    public class DocsetCefResourceHandler : InternalCefResourceHandler
     {
         private readonly IResourceFileStrategy _rfs;
         private readonly Dictionary<string, string> _folderById;
-        private byte[] _buffer;
-        private int _pos;
-        private string _mimeType;
 
         public DocsetCefResourceHandler(IResourceFileStrategy rfs, Dictionary<string, string> folderById)
+            : base(null)
         {
             _rfs = rfs;
             _folderById = folderById;
@@ -49,43 +46,6 @@ namespace Velocity.Cef
             callback.Continue();
 
             return true;
-        }
-
-        protected override void GetResponseHeaders(CefResponse response, out long responseLength, out string redirectUrl)
-        {
-            response.MimeType = _mimeType;
-            responseLength = _buffer.Length;
-            redirectUrl = null;
-        }
-
-        protected override bool ReadResponse(Stream response, int bytesToRead, out int bytesRead, CefCallback callback)
-        {
-            var count = Math.Min(bytesToRead, _buffer.Length - _pos);
-            if (count <= 0)
-            {
-                bytesRead = 0;
-                return false;
-            }
-
-            response.Write(_buffer, _pos, count);
-            _pos += count;
-            bytesRead = count;
-            callback.Continue();
-            return true;
-        }
-
-        protected override bool CanGetCookie(CefCookie cookie)
-        {
-            return false;
-        }
-
-        protected override bool CanSetCookie(CefCookie cookie)
-        {
-            return false;
-        }
-
-        protected override void Cancel()
-        {
         }
     }
 }

@@ -6,9 +6,9 @@ namespace Velocity.Cef
 {
     public class InternalCefResourceHandler : CefResourceHandler
     {
-        private byte[] _buffer;
+        protected byte[] _buffer;
         private int _pos;
-        private string _mimeType;
+        protected string _mimeType;
         private string _themeId;
 
         public InternalCefResourceHandler(string themeId)
