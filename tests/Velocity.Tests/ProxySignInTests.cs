@@ -39,7 +39,8 @@ namespace Velocity.Tests
         {
             WebRequest.DefaultWebProxy = _savedProxy;
             _server.Kill();
-            Directory.Delete(_root, true);
+            // Background work may still be writing there.
+            try { Directory.Delete(_root, true); } catch (IOException) { }
         }
 
         [Fact]

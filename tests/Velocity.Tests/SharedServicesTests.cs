@@ -30,7 +30,8 @@ namespace Velocity.Tests
 
         public void Dispose()
         {
-            Directory.Delete(_folders.Root, true);
+            // Background work may still be writing there.
+            try { Directory.Delete(_folders.Root, true); } catch (IOException) { }
         }
 
         // ---- DocsetsManager over the real library file ----

@@ -8,6 +8,7 @@ using Serilog;
 using Velocity.Cef;
 using Velocity.Shared;
 using Velocity.Shared.Framework;
+using Velocity.Shared.Models;
 using Velocity.Shared.Services;
 using Velocity.Shared.ViewModels;
 using Velocity.Shared.WinDesktop;
@@ -49,10 +50,13 @@ namespace Velocity.Tests
         /// <summary>
         /// The container as Program.MainRun builds it; only the update prompts answer "no", so the
         /// start-up update check ends quietly. The start-up tasks that wait for the docsets are not
-        /// the test's to wait for, so they run outside xunit's context.
+        /// the test's to wait for, so they run outside xunit's context, and the UI thread they are
+        /// handed to is the thread pool rather than a window an earlier test closed.
         /// </summary>
         private static IContainer BuildProgramContainer()
         {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            UiThread.Initialize();
             SynchronizationContext.SetSynchronizationContext(null);
             var builder = new ContainerBuilder();
             builder.RegisterModule<SharedModule>();
@@ -90,12 +94,16 @@ namespace Velocity.Tests
                 Program.AfterShowExecutor.OnAfterShow(container);
                 Assert.Null(vm.SearchText);
 
+                // The empty index a first start leaves, so the search does not race its creation.
+                await container.Resolve<ISearchEngine>().UpdateDocsetsAsync(new Tuple<Docset, int>[0]);
                 await container.Resolve<IDocsetsManager>().Load();
                 Assert.True(SpinWait.SpinUntil(() => vm.SearchText == "print", 5000));
 
                 Program.PendingArgs = null;
                 Program.MainNextInstance(new[] { "-url", "dash-plugin://keys=pebble&query=read" });
                 Assert.True(SpinWait.SpinUntil(() => vm.SearchText == "read", 5000));
+                // The throttled search that setting SearchText queues still reads the index.
+                await Task.Delay(500);
             }
         }
 

@@ -188,14 +188,20 @@ namespace Velocity.Tests
 
         /// <summary>
         /// The view models watch the docsets on the context they are started on, the UI thread's
-        /// in the program; here one that hands the work to the thread pool.
+        /// in the program; here one that runs the work at once, so no list is read while it is
+        /// being rebuilt.
         /// </summary>
         private static void OnUiContext(Action action)
         {
             var previous = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
             action();
             SynchronizationContext.SetSynchronizationContext(previous);
+        }
+
+        private class InlineContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => d(state);
         }
 
         private static string Id(IDocsetsManager manager, int key) => manager.AllDocsets.Single(a => a.Key == key).Id;

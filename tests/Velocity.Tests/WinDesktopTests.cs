@@ -25,7 +25,10 @@ namespace Velocity.Tests
 
         public void Dispose()
         {
-            Directory.Delete(_root, true);
+            // The search index may still be written in the background for a moment.
+            for (int i = 0; ; i++)
+                try { Directory.Delete(_root, true); break; }
+                catch (IOException) when (i < 50) { Thread.Sleep(100); }
         }
 
         // ---- ExtractService: a .docset.tgz as the installers hand it over ----

@@ -77,7 +77,7 @@ namespace Velocity.Views
 				_vm.Selection = e.Row as ManageDocsetsEntryViewModel;
 		}
 
-		private void Move(Action move)
+		private void MoveSelection(Action move)
 		{
 			_moving = true;
 			move();
@@ -106,12 +106,12 @@ namespace Velocity.Views
 
 		private void BtnMoveUpClick(object sender, EventArgs e)
 		{
-			Move(_vm.MoveUp);
+			MoveSelection(_vm.MoveUp);
 		}
 
 		private void BtnMoveDownClick(object sender, EventArgs e)
 		{
-			Move(_vm.MoveDown);
+			MoveSelection(_vm.MoveDown);
 		}
 
 		private void BtnDeleteClick(object sender, EventArgs e)
