@@ -4,7 +4,7 @@
 # (stubs/server, reached through http_proxy/https_proxy, its certificate trusted with cert-sync),
 # the msiexec/xdg-open/explorer.exe stand-ins (stubs/bin first on PATH) and MONO_IOMAP=all for the
 # code's backslash paths; under xvfb-run when there is no display. Arguments go to the program.
-# Options by environment: VELOCITY_STUB_LATEST_VERSION=3.1.0 (version the update server offers),
+# Options by environment: VELOCITY_STUB_LATEST_VERSION=3.1.0 (version the update server offers; default 3.0.0),
 # VELOCITY_STUB_PROXY_AUTH=user:pass (the proxy asks for credentials), VELOCITY_STUB_PORT (default:
 # a free port), VELOCITY_STUB_LOG (what the bin stand-ins record; default /tmp/velocity-stubs.log),
 # VELOCITY_STUB_SERVER_LOG (requests seen by the server; default /tmp/velocity-stub-server.log).
@@ -18,7 +18,7 @@ fi
 
 server="$repo/stubs/server"
 python3 "$server/make_samples.py" --if-missing
-[ -z "${VELOCITY_STUB_LATEST_VERSION:-}" ] || python3 "$server/make_samples.py" --latest-version "$VELOCITY_STUB_LATEST_VERSION"
+python3 "$server/make_samples.py" --latest-version "${VELOCITY_STUB_LATEST_VERSION:-3.0.0}"
 bash "$server/make_cert.sh"
 cert-sync --quiet --user "$server/certs/ca.pem"
 

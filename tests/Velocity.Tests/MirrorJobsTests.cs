@@ -215,6 +215,18 @@ namespace Velocity.Tests
             Assert.False(KapeliHostService.IsValidDocsetReponse(Response("text/html"), "Marmot"));
         }
 
+        [Fact]
+        public async Task GetHostsInLowLatencyOrder_AnyHostMayComeFirstWhenLatenciesAreEqual()
+        {
+            var client = new HttpClient(new AnsweringHandler());
+            var service = new KapeliHostService();
+            var first = new HashSet<string>();
+            for (var i = 0; i < 40; i++)
+                first.Add((await service.GetHostsInLowLatencyOrder(client))[0]);
+
+            Assert.Contains("http://newyork.kapeli.com", first);
+        }
+
         // ---- helpers ----
 
         private string Www => Path.Combine(_root, "www");
@@ -323,6 +335,12 @@ namespace Velocity.Tests
         /// The user's answers: the Retry/Cancel question comes from Answer; an occupied install
         /// folder is replaced; no proxy asks for credentials; alerts are only noted.
         /// </summary>
+        private class AnsweringHandler : HttpMessageHandler
+        {
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+                Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("ok") });
+        }
+
         private class Interactions : IAddDocsetInteractionService, IDocsetInstallerInteractions, IProxyCredentialService, IMessageBoxService
         {
             public readonly List<string> Calls = new List<string>();

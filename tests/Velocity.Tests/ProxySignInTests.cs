@@ -68,10 +68,16 @@ namespace Velocity.Tests
             Assert.Equal("127.0.0.1 Velocity stub proxy", pcs.PromptedFor);
             Assert.Null(pcs.Confirmed);
 
-            var entered = pcs.Entered = new CredentialResult { Credential = new NetworkCredential("user", "pass"), ShouldSave = true, Target = "127.0.0.1" };
+            // The third answer is tried too: wrong, wrong, right succeeds.
+            var entered = new CredentialResult { Credential = new NetworkCredential("user", "pass"), ShouldSave = true, Target = "127.0.0.1" };
+            pcs.Prompts = 0;
+            pcs.Answers.Enqueue(pcs.Entered);
+            pcs.Answers.Enqueue(pcs.Entered);
+            pcs.Answers.Enqueue(entered);
             response = await new HttpClientFactory(pcs).Create().GetAsync(FeedUrl);
 
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal(3, pcs.Prompts);
             Assert.Same(entered, pcs.Confirmed);
 
             WebRequest.DefaultWebProxy = new WebProxy(_proxyUrl);
@@ -86,6 +92,7 @@ namespace Velocity.Tests
         {
             public NetworkCredential Saved;
             public CredentialResult Entered;
+            public readonly System.Collections.Generic.Queue<CredentialResult> Answers = new System.Collections.Generic.Queue<CredentialResult>();
             public string LoadedFor, PromptedFor;
             public int Prompts;
             public CredentialResult Confirmed;
@@ -100,7 +107,7 @@ namespace Velocity.Tests
             {
                 PromptedFor = target + " " + realm;
                 Prompts++;
-                return Entered;
+                return Answers.Count > 0 ? Answers.Dequeue() : Entered;
             }
 
             public void ConfirmResult(CredentialResult result) => Confirmed = result;

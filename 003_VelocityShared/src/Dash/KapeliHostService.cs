@@ -33,7 +33,7 @@ namespace Velocity.Shared.Dash
             // randomize list since most ISPs download from the first host that returns
             for (int i = hostsToCheck.Count - 1; i > 0; i--)
             {
-                int j = Rng.Value.Next(i);
+                int j = Rng.Value.Next(i + 1);
                 var temporaryValue = hostsToCheck[i];
                 hostsToCheck[i] = hostsToCheck[j];
                 hostsToCheck[j] = temporaryValue;

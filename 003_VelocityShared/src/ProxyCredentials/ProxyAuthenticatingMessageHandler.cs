@@ -57,13 +57,13 @@ namespace Velocity.Shared.ProxyCredentials
 					HttpResponseMessage response = await base.SendAsync (request, cancellationToken);
 					// Mono's handler returns a 407 as a response instead of throwing: it takes the same turns.
 					if (response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired) {
-						retry = await SetProxyCredentialsAsync (request.RequestUri, response.Headers.ProxyAuthenticate.ToString (), cancellationToken, retry);
-						if (retry)
-							attempts++;
 						if (attempts > 3) {
 							_attemptingCredentials = false;
 							return response;
 						}
+						retry = await SetProxyCredentialsAsync (request.RequestUri, response.Headers.ProxyAuthenticate.ToString (), cancellationToken, retry);
+						if (retry)
+							attempts++;
 						response.Dispose ();
 						continue;
 					}
@@ -82,16 +82,16 @@ namespace Velocity.Shared.ProxyCredentials
 					if (resp.StatusCode != HttpStatusCode.ProxyAuthenticationRequired)
 						throw;
 						
-					// A false result means another request is already trying credentials, so
-					// attempts stays the same and the request loops again.
-					retry = await SetProxyCredentialsAsync (resp.ResponseUri, resp.Headers ["Proxy-Authenticate"], cancellationToken, retry);
-					if (retry)
-						attempts++;
 					// Rethrows after the fourth credential retry also fails; other requests may ask again.
 					if (attempts > 3) {
 						_attemptingCredentials = false;
 						throw;
 					}
+					// A false result means another request is already trying credentials, so
+					// attempts stays the same and the request loops again.
+					retry = await SetProxyCredentialsAsync (resp.ResponseUri, resp.Headers ["Proxy-Authenticate"], cancellationToken, retry);
+					if (retry)
+						attempts++;
 				}
 			}
 
