@@ -331,16 +331,16 @@ namespace Velocity.Tests
             public override SynchronizationContext CreateCopy() => this;
         }
 
-        /// <summary>
-        /// The user's answers: the Retry/Cancel question comes from Answer; an occupied install
-        /// folder is replaced; no proxy asks for credentials; alerts are only noted.
-        /// </summary>
         private class AnsweringHandler : HttpMessageHandler
         {
             protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
                 Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("ok") });
         }
 
+        /// <summary>
+        /// The user's answers: the Retry/Cancel question comes from Answer; an occupied install
+        /// folder is replaced; no proxy asks for credentials; alerts are only noted.
+        /// </summary>
         private class Interactions : IAddDocsetInteractionService, IDocsetInstallerInteractions, IProxyCredentialService, IMessageBoxService
         {
             public readonly List<string> Calls = new List<string>();

@@ -94,8 +94,6 @@ namespace Velocity.Tests
                 Program.AfterShowExecutor.OnAfterShow(container);
                 Assert.Null(vm.SearchText);
 
-                // The empty index a first start leaves, so the search does not race its creation.
-                await container.Resolve<ISearchEngine>().UpdateDocsetsAsync(new Tuple<Docset, int>[0]);
                 await container.Resolve<IDocsetsManager>().Load();
                 Assert.True(SpinWait.SpinUntil(() => vm.SearchText == "print", 5000));
 

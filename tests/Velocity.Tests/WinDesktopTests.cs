@@ -139,6 +139,8 @@ namespace Velocity.Tests
             var one = new TestDocset(1, "one", "Array", "Dictionary");
             var two = new TestDocset(2, "two", "ArrayList");
             var docsets = new Docset[] { one, two };
+            // A search before the first index is written (the first start) finds nothing.
+            Assert.Empty(engine.GetResults(docsets, new SearchRequest("arr")));
             await engine.UpdateDocsetsAsync(new[] { Tuple.Create<Docset, int>(one, 0), Tuple.Create<Docset, int>(two, 4) });
 
             string[] Search(SearchRequest request) => engine.GetResults(docsets, request).Select(r => r.Entry.Docset.Key + ":" + r.Title).ToArray();

@@ -266,6 +266,10 @@ namespace Velocity.Shared.WinDesktop.Services
 
 			var docsetMap = docsetList.ToDictionary(a => a.Key);
 
+			// At the first start the index is written only after the docsets load; until then nothing is found.
+			if (!DirectoryReader.IndexExists(_directory))
+				return new List<SearchResult>();
+
 			using (var reader = DirectoryReader.Open(_directory))
 			{
 				var searcher = new IndexSearcher(reader);
