@@ -175,6 +175,9 @@ namespace Velocity.Tests
                 await Until(() => nimbus.State == DocsetState.Installed);
                 var manager = c.Resolve<IDocsetsManager>();
                 keys = manager.AllDocsets.Select(d => d.Key).ToArray();
+                // A manual check while another one runs (the automatic one) ends cleanly.
+                var updates = c.Resolve<IDocsetUpdateService>();
+                await Task.WhenAll(updates.CheckForUpdatesAsync(false, CancellationToken.None), updates.CheckForUpdatesAsync(true, CancellationToken.None));
 
                 Bump("Marmot");
                 Bump("Nimbus");

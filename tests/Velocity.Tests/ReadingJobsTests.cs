@@ -82,7 +82,7 @@ namespace Velocity.Tests
         [Fact]
         public void Search_CoversEveryDocsetAndAKeywordNarrowsItUntilTheContextIsCleared() => OnUiThread(async () =>
         {
-            var (_, vm) = await Start();
+            var (container, vm) = await Start();
             string[] Docsets() => vm.SearchResults.Select(a => a.Entry.Docset.Name).Distinct().OrderBy(a => a).ToArray();
             var opened = "";
             vm.OnLoadUrl = url => opened = url;
@@ -105,6 +105,14 @@ namespace Velocity.Tests
             await Until(() => opened != "");
             Assert.Equal("http://docset.velocity/Nimbus.docset/index.html", opened);
             Assert.Empty(vm.SearchResults);
+
+            // Once the keyword's docset is removed, its context leaves an empty tree and nothing to open.
+            var manager = container.Resolve<IDocsetsManager>();
+            await manager.RemoveDocsetAsync(manager.AllDocsets.Single(d => d.Name == "Nimbus").Key);
+            await Until(() => vm.ContentTree.ChildNodes.Count == 0);
+            vm.SearchText = "x";
+            vm.SearchText = "";
+            await Task.Delay(300);
         });
 
         [Fact]
@@ -319,6 +327,8 @@ namespace Velocity.Tests
                     form.Dispose();
                 if (task.IsFaulted)
                     failure = ExceptionDispatchInfo.Capture(task.Exception.InnerException);
+                else if (((ControlContext)SynchronizationContext.Current).Error != null)
+                    failure = ExceptionDispatchInfo.Capture(((ControlContext)SynchronizationContext.Current).Error);
             });
             WindowsFormsSynchronizationContext.AutoInstall = false;
             thread.SetApartmentState(ApartmentState.STA);
@@ -338,7 +348,14 @@ namespace Velocity.Tests
                 _control.CreateControl();
             }
 
-            public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
+            /// <summary>What a posted callback threw, which the program hands to its crash report.</summary>
+            public Exception Error;
+
+            public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke((SendOrPostCallback)(s =>
+            {
+                try { d(s); }
+                catch (Exception e) { Error = Error ?? e; }
+            }), state);
             public override void Send(SendOrPostCallback d, object state) => _control.Invoke(d, state);
         }
 

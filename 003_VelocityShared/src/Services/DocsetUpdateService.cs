@@ -117,7 +117,7 @@ namespace Velocity.Shared.Services
         {
             // A check that starts while another is running replaces this field, so waiters see
             // only the newest check.
-            _tcsCheckForUpdates = new TaskCompletionSource<object>();
+            var tcsCheckForUpdates = _tcsCheckForUpdates = new TaskCompletionSource<object>();
 
             try
             {
@@ -143,9 +143,11 @@ namespace Velocity.Shared.Services
             finally
             {
                 // This runs even when a check throws, so callers waiting on
-                // CheckForUpdatesWaitAsync are always released.
-                _tcsCheckForUpdates.SetResult(null);
-                _tcsCheckForUpdates = null;
+                // CheckForUpdatesWaitAsync are always released. An older check that ends first
+                // leaves the newest one's field in place.
+                tcsCheckForUpdates.SetResult(null);
+                if (_tcsCheckForUpdates == tcsCheckForUpdates)
+                    _tcsCheckForUpdates = null;
             }
         }
 

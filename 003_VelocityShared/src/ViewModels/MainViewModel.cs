@@ -495,11 +495,13 @@ namespace Velocity.Shared.ViewModels
 
 				// With a keyword active but no search text, the first tree node is selected and
 				// opened. It is queued to the UI thread so this happens after the tree has been
-				// refreshed.
+				// refreshed. The tree is empty when the keyword's docset has been removed since.
 				if (ActiveKeywords.Count > 0)
 				{
 					UiThread.Queue(() =>
 					{
+						if (ContentTree.ChildNodes.Count == 0)
+							return;
 						SelectedNode = ContentTree.ChildNodes[0];
 						SelectedNode.Click();
 					});
