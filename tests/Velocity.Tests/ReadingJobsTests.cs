@@ -315,7 +315,8 @@ namespace Velocity.Tests
             ExceptionDispatchInfo failure = null;
             var thread = new Thread(() =>
             {
-                SynchronizationContext.SetSynchronizationContext(new ControlContext());
+                var context = new ControlContext();
+                SynchronizationContext.SetSynchronizationContext(context);
                 UiThread.Initialize();
                 var task = scenario();
                 while (!task.IsCompleted)
@@ -327,8 +328,8 @@ namespace Velocity.Tests
                     form.Dispose();
                 if (task.IsFaulted)
                     failure = ExceptionDispatchInfo.Capture(task.Exception.InnerException);
-                else if (((ControlContext)SynchronizationContext.Current).Error != null)
-                    failure = ExceptionDispatchInfo.Capture(((ControlContext)SynchronizationContext.Current).Error);
+                else if (context.Error != null)
+                    failure = ExceptionDispatchInfo.Capture(context.Error);
             });
             WindowsFormsSynchronizationContext.AutoInstall = false;
             thread.SetApartmentState(ApartmentState.STA);
