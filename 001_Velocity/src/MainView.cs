@@ -264,8 +264,8 @@ namespace Velocity
             var docsetAdapter = new ContextDocsetAdapter(_imageSource, _dpiScaleService, _cbKeywordDocsets.Properties);
             docsetAdapter.Connect(allDocsets.GroupBy(a => a.Keyword.ToLowerInvariant()));
             // Runs on every docset list change and rebuilds the combo items from docsets grouped
-            // by lowercase keyword.
-            _cbKeywordDocsets.SelectedIndex = 2;
+            // by lowercase keyword, then shows the VM's active keyword again.
+            ActiveKeywordsChanged();
         }
 
         public async void UpdateCaption()

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Autofac;
 using Autofac.Builder;
+using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using SQLite.Net.Interop;
 using Velocity.Cef;
@@ -116,6 +117,20 @@ namespace Velocity.Tests
         });
 
         [Fact]
+        public void KeywordContext_StaysWhenAnotherDocsetIsInstalled() => OnUiThread(async () =>
+        {
+            var (view, vm, container) = await ShowMainView();
+            var combo = (ImageComboBoxEdit)view.Controls.Find("_cbKeywordDocsets", true).Single();
+            vm.SearchText = "pebble:";
+            Assert.Equal(new[] { "pebble" }, vm.ActiveKeywords);
+
+            await container.Resolve<IDocsetsManager>().AddDocsetAsync(await WriteDocset("Lantern", ("glow", "Function", "functions.html#glow")));
+            await Until(() => combo.Properties.Items.Count == 3);
+            Assert.Equal(new[] { "pebble" }, vm.ActiveKeywords);
+            Assert.Equal("pebble", combo.EditValue);
+        });
+
+        [Fact]
         public async Task DocsetPage_AndItsStylesheetAreServedFromTheResourcesDbWithTheirMimeTypes()
         {
             var (container, _) = await Start(initialize: false);
@@ -145,7 +160,7 @@ namespace Velocity.Tests
         [Fact]
         public void BackAndForward_FollowTheHistoryAndRestoreEachPagesScrollState() => OnUiThread(async () =>
         {
-            var (view, vm) = await ShowMainView();
+            var (view, vm, _) = await ShowMainView();
             var frame = view._webBrowser.Browser.GetMainFrame();
             await Open(vm, "Pebble.docset/classes.html", "Pebble - classes.html");
             Eval(frame, "window.scrollTo(0,120);");
@@ -167,7 +182,7 @@ namespace Velocity.Tests
         [Fact]
         public void Find_SendsTheTextToTheBrowserF3GoesToTheNextMatchAndANewPageEndsIt() => OnUiThread(async () =>
         {
-            var (view, vm) = await ShowMainView();
+            var (view, vm, _) = await ShowMainView();
             var frame = view._webBrowser.Browser.GetMainFrame();
             await Open(vm, "Pebble.docset/classes.html", "Pebble - classes.html");
 
@@ -184,7 +199,7 @@ namespace Velocity.Tests
         [Fact]
         public void Shortcuts_CtrlTabTogglesBetweenPageAndWindowAndCtrlEInThePageGoesToTheSearchBox() => OnUiThread(async () =>
         {
-            var (view, _) = await ShowMainView();
+            var (view, _, _) = await ShowMainView();
             var page = view._webBrowser;
             var searchBox = view.Controls.Find("_teSearch", true).Single();
             await Until(() => searchBox.ContainsFocus);
@@ -247,7 +262,7 @@ namespace Velocity.Tests
         /// The main window as Program.MainRun and its Shown handler set it up: view model bound, the
         /// browser runtime with 002's app and the docset scheme, the browser created and loaded.
         /// </summary>
-        private async Task<(MainView, MainViewModel)> ShowMainView()
+        private async Task<(MainView, MainViewModel, IContainer)> ShowMainView()
         {
             var (container, vm) = await Start(initialize: false);
             var view = Program.MainForm = container.Resolve<MainView>();
@@ -260,7 +275,7 @@ namespace Velocity.Tests
             CefRuntime.Initialize(new CefMainArgs(new string[0]), new CefSettings(), new VelocityCefApp(), IntPtr.Zero);
             CefRuntime.RegisterSchemeHandlerFactory("http", "docset.velocity", container.Resolve<DocsetSchemeHandlerFactory>());
             await view.SetupWebBrowser();
-            return (view, vm);
+            return (view, vm, container);
         }
 
         private static async Task Open(MainViewModel vm, string path, string title)

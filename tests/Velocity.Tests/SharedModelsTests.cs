@@ -129,6 +129,33 @@ namespace Velocity.Tests
         }
 
         [Fact]
+        public void AppleDocsetOfAPlatformFamilyListsItsGuidesAndSamples()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(_dir, "Koala.docset", "Contents", "Resources")).Parent.Parent.FullName;
+            File.WriteAllText(Path.Combine(folder, "Contents", "Info.plist"), "<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict>" +
+                "<key>CFBundleIdentifier</key><string>com.example.koala.iOSLibrary</string><key>CFBundleName</key><string>Koala</string>" +
+                "<key>DocSetPlatformFamily</key><string>iphoneos</string></dict></plist>");
+            using (var db = new DocsetDatabase(Path.Combine(folder, "Contents", "Resources", "docSet.dsidx")))
+            {
+                db.Execute("create table ZAPILANGUAGE(Z_PK integer primary key, ZFULLNAME text)");
+                db.Execute("create table Z_PRIMARYKEY(Z_ENT integer primary key, Z_NAME text)");
+                db.Execute("insert into Z_PRIMARYKEY(Z_NAME) values ('NodeURL')");
+                db.Execute("create table ZTOKENTYPE(Z_PK integer primary key, ZTYPENAME text)");
+                db.Execute("create table ZTOKEN(Z_PK integer primary key, ZTOKENNAME text, ZTOKENTYPE integer, ZLANGUAGE integer)");
+                db.Execute("create table ZNODE(Z_PK integer primary key, ZKNAME text, ZKDOCUMENTTYPE integer, ZKNODETYPE integer)");
+                db.Execute("insert into ZNODE(Z_PK, ZKNAME, ZKDOCUMENTTYPE, ZKNODETYPE) values (1, 'Getting Started', 0, 2), (2, 'Sample App', 1, 2)");
+                db.Execute("create table ZNODEURL(Z_PK integer primary key, ZNODE integer, ZPATH text)");
+                db.Execute("insert into ZNODEURL(ZNODE, ZPATH) values (1, 'guides/start.html'), (2, 'samples/app.html')");
+            }
+
+            var docset = new DocsetFactory(new Velocity.Shared.WinDesktop.PListProvider()).CreateDocset(new DocsetLibraryEntry { Source = "Import", Id = "Koala.docset.tgz", InstallPath = folder });
+
+            Assert.Equal(new[] { "Guide", "Sample" }, docset.EntryTypes.Select(t => t.EntryType).OrderBy(s => s));
+            Assert.Equal(new[] { "Getting Started guides/start.html", "Sample App samples/app.html" },
+                docset.EntryTypes.SelectMany(docset.GetEntriesForType).Select(e => e.Name + " " + e.Path).OrderBy(s => s));
+        }
+
+        [Fact]
         public async Task ResourcesWrittenToDocsetAreFoundAndReadBack()
         {
             var strategy = new SQLiteResourceFileStrategy();

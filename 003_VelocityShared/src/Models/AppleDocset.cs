@@ -86,9 +86,9 @@ namespace Velocity.Shared.Models
 
         private IEnumerable<DocsetEntryType> GetSpecialEntryTypes(SQLite.Net.SQLiteConnection conn)
         {
-            // Only these two identifiers get the Guide and Sample types; every other docset
-            // returns none.
-            if (_id != "iphoneos" && _id != "macosx")
+            // Only the iphoneos and macosx platform families get the Guide and Sample types;
+            // every other docset returns none.
+            if (Keyword != "iphoneos" && Keyword != "macosx")
                 return Enumerable.Empty<DocsetEntryType>();
             return new[]
             {
