@@ -143,7 +143,7 @@ namespace Velocity
             {
                 // If the form was not the active one, the window is activated and the search text
                 // is reselected even when the box already had focus.
-                var activated = ActiveForm == null;
+                var activated = ActiveForm != this;
                 if (activated) Activate();
                 FocusSearchBoxCommand(activated);
                 return;
@@ -358,7 +358,7 @@ namespace Velocity
 
             var path = uri.GetComponents(UriComponents.Path, UriFormat.Unescaped);
             var firstSlash = path.IndexOf('/');
-            return path.Substring(0, firstSlash);
+            return firstSlash < 0 ? path : path.Substring(0, firstSlash);
         }
 
         /// <summary>
@@ -429,10 +429,8 @@ namespace Velocity
         {
             // Skipped while minimized, when the toolbar width is about 0 and _siTitle would get a
             // negative width.
-            if (WindowState == FormWindowState.Minimized)
-                return;
-
-            _siTitle.Width = _browserToolbar.Width - 100;
+            if (WindowState != FormWindowState.Minimized)
+                _siTitle.Width = _browserToolbar.Width - 100;
             base.OnResize(e);
         }
 
@@ -602,8 +600,8 @@ namespace Velocity
                 case Keys.LButton | Keys.Back | Keys.Control:
                     if (browserSource != null)
                         UiThread.Queue(() => ActiveControl.Focus());
-                    else
-                        _webBrowser.Browser.GetHost().SetFocus(true);
+                    else if (Browser != null)
+                        Browser.GetHost().SetFocus(true);
                     return true;
 
                 case Keys.E | Keys.Control:

@@ -40,11 +40,11 @@ namespace Velocity.CefProcess
 
                             CefV8Value result;
                             CefV8Exception exception;
-                            frame.V8Context.TryEval("document.body.scrollLeft", out result, out exception);
+                            frame.V8Context.TryEval("window.pageXOffset", out result, out exception);
 
                             resultList.SetInt(i++, result.GetIntValue());
 
-                            frame.V8Context.TryEval("document.body.scrollTop", out result, out exception);
+                            frame.V8Context.TryEval("window.pageYOffset", out result, out exception);
                             resultList.SetInt(i++, result.GetIntValue());
                         }
                         response.Arguments.SetList(1, resultList);

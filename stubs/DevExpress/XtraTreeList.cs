@@ -26,6 +26,8 @@ namespace DevExpress.XtraTreeList.Nodes
 
         internal List<TreeListNode> List { get; } = new List<TreeListNode>();
 
+        public TreeListNode this[int index] => List[index];
+
         public void RemoveAt(int index)
         {
             _tree.Removing(List[index]);

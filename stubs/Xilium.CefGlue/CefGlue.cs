@@ -513,9 +513,9 @@ namespace Xilium.CefGlue
             returnValue = null;
             exception = null;
             var scrollTo = ScrollTo.Match(code);
-            if (code.Trim() == "document.body.scrollLeft")
+            if (code.Trim() == "window.pageXOffset")
                 returnValue = new CefV8Value(_control.ScrollLeft);
-            else if (code.Trim() == "document.body.scrollTop")
+            else if (code.Trim() == "window.pageYOffset")
                 returnValue = new CefV8Value(_control.ScrollTop);
             else if (scrollTo.Success)
             {

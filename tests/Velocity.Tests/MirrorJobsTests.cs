@@ -157,6 +157,50 @@ namespace Velocity.Tests
         }
 
         [Fact]
+        public void UserContributed_AFailedInstallIsShownAndCanBeInstalledAgain()
+        {
+            Rules("*.kapeli.com/feeds/zzz/*.tgz 500");
+            Run(async c =>
+            {
+                var vm = c.Resolve<AddUserContribDocsetsViewModel>();
+                vm.Initialize();
+                await vm.Initialized;
+                var marmot = vm.Docsets.Single();
+
+                vm.Install(marmot);
+                Assert.Equal(DocsetStatus.Downloading, marmot.Status);
+                await Until(() => marmot.Status == DocsetStatus.Available);
+                Rules();
+                vm.Install(marmot);
+                await Until(() => marmot.Status == DocsetStatus.Installed);
+            });
+        }
+
+        [Fact]
+        public void Updates_AFailedUpdateLeavesTheDocsetAvailableAndTheCheckDue()
+        {
+            Run(async c =>
+            {
+                var dash = c.Resolve<AddDashDocsetsViewModel>();
+                dash.Initialize();
+                await dash.Initialized;
+                var nimbus = dash.Docsets.Single(d => d.Title == "Nimbus");
+                dash.Download(nimbus);
+                await Until(() => nimbus.State == DocsetState.Installed);
+                var manager = c.Resolve<IDocsetsManager>();
+                var lastCheck = manager.LastUpdateCheck;
+
+                Bump("Nimbus");
+                File.WriteAllText(Path.Combine(Www, "kapeli", "feeds", "Nimbus.tgz"), "not an archive");
+                var settings = c.Resolve<SettingsViewModel>();
+                settings.CheckAndUpdateNow();
+                await Until(() => settings.CheckAndUpdateNowEnabled);
+                Assert.Equal(DocsetState.Available, nimbus.State);
+                Assert.Equal(lastCheck, manager.LastUpdateCheck);
+            });
+        }
+
+        [Fact]
         public void Updates_CheckAndUpdateNowAndAutomaticUpdatesReplaceChangedDocsetsInTheirPlace()
         {
             int[] keys = null;

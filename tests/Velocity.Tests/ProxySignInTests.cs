@@ -55,6 +55,12 @@ namespace Velocity.Tests
             Assert.Equal("127.0.0.1", pcs.LoadedFor);
             Assert.Null(pcs.PromptedFor);
             Assert.Null(pcs.Confirmed);
+
+            // A later 407, here from a proxy that has not been given them yet, is answered the same way.
+            WebRequest.DefaultWebProxy = new WebProxy(_proxyUrl);
+            var again = new HttpClientFactory(pcs).Create().GetAsync(FeedUrl);
+            Assert.Same(again, await Task.WhenAny(again, Task.Delay(20000)));
+            Assert.Equal(HttpStatusCode.OK, (await again).StatusCode);
         }
 
         [Fact]

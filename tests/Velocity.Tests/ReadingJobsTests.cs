@@ -78,6 +78,13 @@ namespace Velocity.Tests
 
             adapter.GetTreeNodeForVm(pebble).Expanded = false;
             Assert.Empty(pebble.ChildNodes);
+
+            // A docset node replaced in the list is replaced in its place in the tree.
+            var replaced = adapter.GetTreeNodeForVm(vm.ContentTree.ChildNodes[0]);
+            var replacement = new DocsetNode(vm, container.Resolve<IDocsetsManager>().VisibleDocsets.First());
+            vm.ContentTree.ChildNodes[0] = replacement;
+            Assert.Equal(0, treeList.GetNodeIndex(adapter.GetTreeNodeForVm(replacement)));
+            Assert.Equal(-1, treeList.GetNodeIndex(replaced));
         });
 
         [Fact]
@@ -171,12 +178,12 @@ namespace Velocity.Tests
             bool isShortcut;
             Assert.True(((CefKeyboardHandler)new VelocityCefKeyboardHandler()).OnPreKeyEvent(view._webBrowser.Browser,
                 new CefKeyEvent { Modifiers = CefEventFlags.AltDown, UnmodifiedCharacter = (char)Keys.Left }, IntPtr.Zero, out isShortcut));
-            await Until(() => vm.Title == "Pebble - classes.html" && Eval(frame, "document.body.scrollTop") == 120);
+            await Until(() => vm.Title == "Pebble - classes.html" && Eval(frame, "window.pageYOffset") == 120);
             Assert.Equal((true, true), (vm.CanBackward, vm.CanForward));
 
             vm.NavForward();
             await Until(() => vm.Title == "Nimbus - config.html");
-            Assert.Equal((0, false), (Eval(frame, "document.body.scrollTop"), vm.CanForward));
+            Assert.Equal((0, false), (Eval(frame, "window.pageYOffset"), vm.CanForward));
         });
 
         [Fact]
@@ -187,10 +194,10 @@ namespace Velocity.Tests
             await Open(vm, "Pebble.docset/classes.html", "Pebble - classes.html");
 
             vm.FindText = "needle";
-            await Until(() => Eval(frame, "document.body.scrollTop") > 0);
-            var first = Eval(frame, "document.body.scrollTop");
+            await Until(() => Eval(frame, "window.pageYOffset") > 0);
+            var first = Eval(frame, "window.pageYOffset");
             Assert.True(view.ProcessKeyboardShortcuts(Keys.F3, null));
-            await Until(() => Eval(frame, "document.body.scrollTop") > first);
+            await Until(() => Eval(frame, "window.pageYOffset") > first);
 
             await Open(vm, "Nimbus.docset/config.html", "Nimbus - config.html");
             Assert.Equal("", vm.FindText);

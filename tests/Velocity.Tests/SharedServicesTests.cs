@@ -177,6 +177,21 @@ namespace Velocity.Tests
             }
         }
 
+        // ---- SettingsService ----
+
+        [Fact]
+        public void MalformedSettingsFileGivesTheDefaults()
+        {
+            File.WriteAllText(Path.Combine(_folders.GetFolder(FolderId.UserData).Path, "Settings.json"), "{ \"AutoUpdateDocsets\": ");
+            var service = new SettingsService(_folders);
+
+            service.Start();
+
+            var read = Task.Run(() => service.Settings);
+            Assert.True(read.Wait(10000), "The settings were never ready.");
+            Assert.True(read.Result.AutoUpdateDocsets);
+        }
+
         // ---- SharedModule ----
 
         [Fact]

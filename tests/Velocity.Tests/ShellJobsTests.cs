@@ -128,7 +128,11 @@ namespace Velocity.Tests
             Logging.Setup(folders);
             Log.Error("Exception report generated.");
             Log.CloseAndFlush();
-            Logging.WriteExceptionReport(new ExceptionReporter { ProductName = "Velocity", ProductVersion = "0.1" }, crash);
+            // Written on a machine nine hours ahead of UTC, the report's time is still UTC.
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try { Logging.WriteExceptionReport(new ExceptionReporter { ProductName = "Velocity", ProductVersion = "0.1" }, crash); }
+            finally { Environment.SetEnvironmentVariable("TZ", null); TimeZoneInfo.ClearCachedData(); }
 
             Assert.DoesNotContain("previous session", File.ReadAllText(log));
             Assert.Contains("[Error] Exception report generated.", File.ReadAllText(log));
@@ -136,6 +140,7 @@ namespace Velocity.Tests
             XNamespace ns = ExceptionReporter.Namespace;
             var root = XDocument.Parse(File.ReadAllText(report)).Root;
             Assert.Equal("Velocity", (string)root.Attribute("productName"));
+            Assert.InRange(DateTime.ParseExact((string)root.Attribute("when"), "u", null), DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow);
             var exception = root.Element(ns + "Exception");
             Assert.Equal("InvalidOperationException", (string)exception.Element(ns + "Type"));
             Assert.Equal("boom", (string)exception.Element(ns + "Message"));

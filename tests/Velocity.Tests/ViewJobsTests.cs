@@ -58,6 +58,27 @@ namespace Velocity.Tests
         }
 
         [Fact]
+        public async Task ADamagedArchiveShowsItsFailureOnBothImportPagesAndLeavesTheList()
+        {
+            using (var container = Build())
+            {
+                await container.Resolve<IDocsetsManager>().Load();
+                _chosenFile = Path.Combine(Directory.CreateDirectory(Path.Combine(_root, "chosen")).FullName, "Broken.docset.tgz");
+                File.WriteAllText(_chosenFile, "not an archive");
+                var xcode = container.Resolve<AddXCodeDocsetsViewModel>();
+                var manual = container.Resolve<AddManualDocsetsViewModel>();
+
+                xcode.Import();
+                await Until(() => xcode.InstallingDocsets.Any(a => a.Status.StartsWith("Failed Broken.docset.tgz: ")));
+                await Until(() => xcode.InstallingDocsets.Count == 0);
+                manual.Import();
+                await Until(() => manual.InstallingDocsets.Any(a => a.Status.StartsWith("Failed Broken.docset.tgz: ")));
+                await Until(() => manual.InstallingDocsets.Count == 0);
+                Assert.Empty(container.Resolve<IDocsetsManager>().AllDocsets);
+            }
+        }
+
+        [Fact]
         public async Task ManageDisablesReordersAndDeletesAndItIsKeptForTheNextStart()
         {
             using (var container = Build())
@@ -111,6 +132,11 @@ namespace Velocity.Tests
                 Assert.False(container.Resolve<SettingsViewModel>().AutoUpdateDocsets);
                 Assert.False(container.Resolve<IDocsetUpdateService>().AutoUpdate);
             }
+
+            // The settings page made without a view model ignores its update button.
+            using (var page = new Velocity.Views.SettingsControl(null))
+                typeof(System.Windows.Forms.Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(page.Controls.Find("_btnCheckAndUpdateNow", true).Single(), new object[] { EventArgs.Empty });
         }
 
         [Fact]

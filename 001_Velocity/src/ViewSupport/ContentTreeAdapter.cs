@@ -78,7 +78,10 @@ namespace Velocity.ViewSupport
 
 		protected override void Set(int index, TreeListNode item)
 		{
-			_treeList.SetNodeIndex(item, index + 1);   // base 1, not 0
+			// The node at index is replaced: a new node, which Create has appended, takes its place.
+			if (TreeListNodes[index] != item)
+				TreeListNodes.RemoveAt(index);
+			_treeList.SetNodeIndex(item, index);
 		}
 
 		protected override void Clear()

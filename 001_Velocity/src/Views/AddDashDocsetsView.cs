@@ -81,6 +81,8 @@ namespace Velocity.Views
             // The image dictionary and data source are built only after the view model reports it
             // is initialized, so the grid never binds a half-filled list.
             await vm.Initialized;
+            // A view disposed while it waited attaches nothing.
+            if (IsDisposed) return;
             // Several docsets can share one ImageId; Distinct keeps ToDictionary from throwing on
             // duplicate keys and loads each icon once.
             var distinct = from a in vm.Docsets select a.ImageId;

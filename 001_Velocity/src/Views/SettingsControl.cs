@@ -57,7 +57,7 @@ namespace Velocity.Views
 
 		private void BtnCheckAndUpdateNowClick(object sender, EventArgs e)
 		{
-			_vm.CheckAndUpdateNow();
+			_vm?.CheckAndUpdateNow();
 		}
 
 		protected override void Dispose(bool disposing)

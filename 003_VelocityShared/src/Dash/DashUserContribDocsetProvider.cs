@@ -146,7 +146,9 @@ namespace Velocity.Shared.Dash
             {
                 var url = string.Format(UrlPattern, host, docset.Identifier, providerData.ArchivePath);
 
-                // Reads only the headers, so the body can be streamed by the caller.
+                // Reads only the headers, so the body can be streamed by the caller. A response that
+                // failed validation is released before the next host is tried.
+                response?.Dispose();
                 response = await this._httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
                 if (KapeliHostService.IsValidDocsetReponse(response, PathUtils.GetFileNameWithoutExtension(providerData.ArchivePath)))
                     return response;

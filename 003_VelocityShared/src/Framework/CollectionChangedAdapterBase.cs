@@ -137,13 +137,8 @@ namespace Velocity.Shared.Framework
                 Remove(oldIndex + n, Get((TSource)items[n]));
             }
 
-            // Once the items are removed, every later index shifts down by the count of moved
-            // items. For example, moving 2 items from 1 to 5 inserts them at 3.
-            if (newIndex > oldIndex)
-            {
-                newIndex -= items.Count;
-            }
-
+            // The new starting index is already the items' place in the final list, with them
+            // removed first: moving 1 item from 0 to 2 inserts it at 2.
             for (int n = 0; n < items.Count; n++)
             {
                 Insert(newIndex + n, Get((TSource)items[n]));

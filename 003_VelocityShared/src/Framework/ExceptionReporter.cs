@@ -52,8 +52,8 @@ namespace Velocity.Shared.Framework
         public void WriteReport(XmlWriter w, Exception x)
         {
             w.WriteStartElement("ExceptionReport", Namespace);
-            // Local time in the "u" format; the 'Z' suffix does not mean UTC here.
-            w.WriteAttributeString("when", DateTime.Now.ToString("u"));
+            // UTC time in the "u" format, which its 'Z' suffix marks.
+            w.WriteAttributeString("when", DateTime.UtcNow.ToString("u"));
             if (!string.IsNullOrWhiteSpace(_productName))
                 w.WriteAttributeString("productName", _productName);
             if (!string.IsNullOrWhiteSpace(_productVersion))

@@ -40,6 +40,7 @@ namespace Velocity.Shared.Framework
 
         protected sealed override void Detach(TSource source)
         {
+            Destroy(_items[source]);
             _items.Remove(source);
         }
 
@@ -52,6 +53,8 @@ namespace Velocity.Shared.Framework
 
         protected sealed override void DetachAll()
         {
+            foreach (var target in _items.Values)
+                Destroy(target);
             _items.Clear();
         }
 
@@ -68,8 +71,7 @@ namespace Velocity.Shared.Framework
             // Detach the old items
             Clear();
 
-            // When nothing survives, everything is detached. Destroy is never called on this path
-            // or any other shown.
+            // When nothing survives, everything is detached, and each target destroyed.
             if (oldSet.Count == 0)
             {
                 DetachAll();

@@ -50,8 +50,9 @@ namespace Velocity.Shared.Services
         {
             // Negative percentages are excluded from the average.
             var runningActivities = _backgroundActivities.Where(a => a.PercentComplete >= 0).ToList();
-            // Averages the included activities; 30 and 70 give (100 / 200) * 100 = 50.
-            var totalPercentComplete = (int) ((runningActivities.Sum(a => a.PercentComplete) / (runningActivities.Count * 100d)) * 100);
+            // Averages the included activities; 30 and 70 give (100 / 200) * 100 = 50. With none
+            // included the progress is 0.
+            var totalPercentComplete = runningActivities.Count == 0 ? 0 : (int) ((runningActivities.Sum(a => a.PercentComplete) / (runningActivities.Count * 100d)) * 100);
             _statusVm.Progress = totalPercentComplete;
         }
 

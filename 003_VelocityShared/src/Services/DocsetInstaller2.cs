@@ -41,9 +41,9 @@ namespace Velocity.Shared.Services
 		public InstallingDocsetActivity GetExistingActivity(AvailableDocset docset)
 		{
 			InstallingDocsetActivity existingActivity;
-			// Returns null once the install has finished, because the loop removes the entry on
-			// completion.
-			return _installingDocsets.TryGetValue(docset, out existingActivity) ? existingActivity : null;
+			// Returns null once the install has ended, because the entry is removed then.
+			lock (_installingDocsets)
+				return _installingDocsets.TryGetValue(docset, out existingActivity) ? existingActivity : null;
 		}
 
 		/// <summary>
@@ -53,15 +53,18 @@ namespace Velocity.Shared.Services
 		public InstallingDocsetActivity InstallDocset(AvailableDocsetFamily docsetFamily, AvailableDocset docset)
 		{
 			InstallingDocsetActivity existingActivity;
-			if (_installingDocsets.TryGetValue(docset, out existingActivity)) {
-				return existingActivity;
-			}
-
 			var tcs = new TaskCompletionSource<object>();
 			var activity = new InstallingDocsetActivity(tcs.Task);
-			// Registered before the loop starts so that a concurrent request for this docset finds
-			// this entry.
-			_installingDocsets.Add(docset, activity);
+			// The loop ends on a pool thread, so the entries are read and changed under a lock.
+			lock (_installingDocsets) {
+				if (_installingDocsets.TryGetValue(docset, out existingActivity)) {
+					return existingActivity;
+				}
+
+				// Registered before the loop starts so that a concurrent request for this docset
+				// finds this entry.
+				_installingDocsets.Add(docset, activity);
+			}
 
 			var installationState = new DocsetInstallState {
 				DocsetFamily = docsetFamily,
@@ -70,8 +73,16 @@ namespace Velocity.Shared.Services
 
 			var task = this.InstallActivityLoop(installationState, activity);
 			// The activity task completes whether the loop succeeds or faults, so waiters are
-			// never left hanging; a failure is not reported through it.
-			task.ContinueWith(_ => tcs.TrySetResult(null));
+			// never left hanging. A failed install gives up its entry and shows as cancelled, so
+			// the docset can be installed again.
+			task.ContinueWith(t => {
+				if (t.Status != TaskStatus.RanToCompletion) {
+					lock (_installingDocsets)
+						_installingDocsets.Remove(docset);
+					activity.Status = InstallingDocsetStatus.Cancelled;
+				}
+				tcs.TrySetResult(null);
+			});
 
 			return activity;
 		}
@@ -114,7 +125,8 @@ namespace Velocity.Shared.Services
 
 			activity.Status = InstallingDocsetStatus.Complete;
 			_statePersistor.Delete(state);
-			_installingDocsets.Remove(state.AvailableDocset);
+			lock (_installingDocsets)
+				_installingDocsets.Remove(state.AvailableDocset);
 		}
 
 		Task LegacyAttach(DocsetInstallState state)

@@ -79,8 +79,12 @@ namespace Velocity.Shared.Services {
                 LibraryKey = libraryKey
             };
 
-            // Start loop
-            UpdateActivityLoop(state, activity).ContinueWith(_ => completionSrc.TrySetResult(null));
+            // Start loop. A failed update gives up its entry, so a later request starts afresh.
+            UpdateActivityLoop(state, activity).ContinueWith(t => {
+                if (t.Status != TaskStatus.RanToCompletion)
+                    _updatingDocsets.Remove(docset);
+                completionSrc.TrySetResult(null);
+            }, TaskContinuationOptions.ExecuteSynchronously);
 
             return activity;
 		}

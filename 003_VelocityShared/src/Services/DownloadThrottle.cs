@@ -40,12 +40,11 @@ namespace Velocity.Shared.Services
         public async Task<IDisposable> WaitAsync(CancellationToken ct)
         {
             // The returned token releases the slot when it is disposed. If the wait was cancelled
-            // or faulted, no slot was taken, so an empty disposable is returned to avoid an extra
-            // Release.
+            // or faulted, no slot was taken, and the cancellation or fault goes to the caller.
             return await _downloadThrottle
                 .WaitAsync(ct)
                 .ContinueWith(
-                    t => t.Status == TaskStatus.RanToCompletion ? Disposable.Create(() => _downloadThrottle.Release()) : Disposable.Empty,
+                    t => { t.GetAwaiter().GetResult(); return Disposable.Create(() => _downloadThrottle.Release()); },
                     TaskContinuationOptions.ExecuteSynchronously
                 );
         }

@@ -52,11 +52,19 @@ namespace Velocity.Shared.Services
 				// Syncing and journaling are turned off, so an interrupted write can leave the
 				// database unusable. Everything runs inside one transaction that is committed on
 				// Dispose.
-				_conn.Execute("PRAGMA page_size = 8192; PRAGMA synchronous = OFF; PRAGMA journal_mode = OFF;");
-				// The tables are created without "if not exists", so this fails when Resources.db
-				// already holds them.
-				CreateDbSchema();
-				_conn.BeginTransaction();
+				try
+				{
+					_conn.Execute("PRAGMA page_size = 8192; PRAGMA synchronous = OFF; PRAGMA journal_mode = OFF;");
+					// The tables are created without "if not exists", so this fails when Resources.db
+					// already holds them; the connection is closed then.
+					CreateDbSchema();
+					_conn.BeginTransaction();
+				}
+				catch
+				{
+					_conn.Dispose();
+					throw;
+				}
 			}
 
 			public void AddResource(string path, Action<Stream> resourceWriter)
@@ -81,10 +89,16 @@ namespace Velocity.Shared.Services
 			public void Dispose()
 			{
 				// The unique path index is built after the bulk insert, which keeps inserts cheap.
-				// A duplicate path makes index creation fail here.
-				_conn.Commit();
-				_conn.Execute("create unique index FilePathIndex on FilePaths(Path);");
-				_conn.Dispose();
+				// A duplicate path makes index creation fail here, and the connection is still closed.
+				try
+				{
+					_conn.Commit();
+					_conn.Execute("create unique index FilePathIndex on FilePaths(Path);");
+				}
+				finally
+				{
+					_conn.Dispose();
+				}
 			}
 
 			private void CreateDbSchema()

@@ -46,14 +46,22 @@ namespace Velocity.Shared.Services
                     return;
 
                 var userDataFolder = _folderService.GetFolder(FolderId.UserData);
-                if (await userDataFolder.CheckExistsAsync(SettingsFileName).ConfigureAwait(false) == ExistenceCheckResult.FileExists)
+                try
                 {
-                    string json = await (await userDataFolder.GetFileAsync(SettingsFileName).ConfigureAwait(false)).ReadAllTextAsync().ConfigureAwait(false);
-                    // A file that deserializes to null falls back to defaults.
-                    _settings = JsonConvert.DeserializeObject<Settings>(json) ?? new Settings();
+                    if (await userDataFolder.CheckExistsAsync(SettingsFileName).ConfigureAwait(false) == ExistenceCheckResult.FileExists)
+                    {
+                        string json = await (await userDataFolder.GetFileAsync(SettingsFileName).ConfigureAwait(false)).ReadAllTextAsync().ConfigureAwait(false);
+                        // A file that deserializes to null falls back to defaults.
+                        _settings = JsonConvert.DeserializeObject<Settings>(json) ?? new Settings();
+                    }
+                    else
+                    {
+                        _settings = new Settings();
+                    }
                 }
-                else
+                catch (Exception)
                 {
+                    // A file that cannot be read or parsed falls back to defaults as well.
                     _settings = new Settings();
                 }
             }
@@ -63,7 +71,9 @@ namespace Velocity.Shared.Services
 
         public async Task UpdateSettings(Action<Settings> updateAction)
         {
-            // Serializes updates so each change and its save complete before the next change runs.
+            // Waits for Start's load, then serializes updates so each change and its save complete
+            // before the next change runs.
+            await _readyEvent.WaitAsync();
             using (await _updateLock.LockAsync())
             {
                 updateAction(_settings);

@@ -100,9 +100,9 @@ namespace Velocity.Shared.ViewModels
                 // Force creation of  VM.
                 var dsvm = GetOrCreateDocsetVm(feedEntriesById[update.Id]);
                 var task = DoUpdateAsync(update, dsvm, feedEntriesById, feedInfosById);
-                // The continuation finishes normally even when the update task faulted or was
-                // canceled, so WhenAll below does not throw for a failed update and the check time
-                // is still recorded.
+                // The continuation finishes normally when the update task was canceled. A faulted
+                // update leaves the docset as the library now has it and passes its fault on, so
+                // WhenAll below throws and the check time is not recorded.
                 var completeTask = task.ContinueWith(t =>
                 {
                     if (t.IsCanceled)
@@ -110,6 +110,11 @@ namespace Velocity.Shared.ViewModels
                         // Cancelling this source has no effect on the running updates, because its
                         // token is never passed to any of them.
                         cts.Cancel();
+                    }
+                    if (t.IsFaulted)
+                    {
+                        dsvm.State = _docsetsManager.GetLibraryKey("Dash", feedEntriesById[update.Id].Source) == 0 ? DocsetState.Available : DocsetState.Installed;
+                        t.GetAwaiter().GetResult();
                     }
                 }, TaskContinuationOptions.ExecuteSynchronously);
                 tasks.Add(completeTask);
@@ -232,9 +237,11 @@ namespace Velocity.Shared.ViewModels
             // Do this after install because we are doing the install on the UI thread. Any errors that occur at this point can be ignored.
             if (!KeepDownloads)
             {
-                // GetFileAsync and DeleteAsync failures are not caught here, so they propagate out
-                // after the state is already Installed.
-                await (await docsetFolder.GetFileAsync(fileName)).DeleteAsync();
+                try
+                {
+                    await (await docsetFolder.GetFileAsync(fileName)).DeleteAsync();
+                }
+                catch (Exception) { }
             }
         }
 
@@ -313,7 +320,11 @@ namespace Velocity.Shared.ViewModels
             // Do this after install because we are doing the install on the UI thread. Any errors that occur at this point can be ignored.
             if (!KeepDownloads)
             {
-                await (await docsetFolder.GetFileAsync(fileName)).DeleteAsync();
+                try
+                {
+                    await (await docsetFolder.GetFileAsync(fileName)).DeleteAsync();
+                }
+                catch (Exception) { }
             }
         }
 

@@ -5,6 +5,7 @@ using System.Reactive.Disposables;
 using System.Threading;
 using System.Threading.Tasks;
 using PCLStorage;
+using Serilog;
 using Velocity.Shared.Framework;
 using Velocity.Shared.Models;
 using Velocity.Shared.Services;
@@ -99,10 +100,12 @@ namespace Velocity.Shared.ViewModels
                 }
 
             }
-            catch (OperationCanceledException)
+            catch (Exception e)
             {
-                // On cancellation the list is empty rather than null, so bindings still have a
-                // collection.
+                // On cancellation or any other failure the list is empty rather than null, so
+                // bindings still have a collection.
+                if (!(e is OperationCanceledException))
+                    Log.Error(e, "User Contributed: the docset list could not be built");
                 Docsets = new List<DocsetViewModelForAdd>();
             }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using PCLStorage;
+using Velocity.Shared.Framework;
 using Velocity.Shared.Framework.Reactive;
 using Velocity.Shared.Models;
 using Velocity.Shared.Services;
@@ -46,7 +47,7 @@ namespace Velocity.Shared.ViewModels
             var pathName = _openFileDialogService.GetFilePathsToOpen(args).SingleOrDefault();
             if (pathName == null) return;
 
-            using(AppLog.ActionScope("AddXCodeDocsets", "Import", pathName))
+            using(AppLog.ActionScope("AddManualDocsets", "Import", pathName))
             {
                 // The library entry uses the archive's file name as its Id, with "Import" as its
                 // source.
@@ -77,6 +78,10 @@ namespace Velocity.Shared.ViewModels
                 catch (OperationCanceledException)
                 {
                     progressVm.Status = "Cancelled " + dsle.Id + ".";
+                }
+                catch (Exception e)
+                {
+                    progressVm.Status = "Failed " + dsle.Id + ": " + e.GetUserMessage();
                 }
 
                 // Keeps the final Installed or Cancelled message visible for 2 seconds before the

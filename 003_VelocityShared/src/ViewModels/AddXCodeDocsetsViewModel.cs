@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
+using Velocity.Shared.Framework;
 using Velocity.Shared.Framework.Reactive;
 using Velocity.Shared.Models;
 using Velocity.Shared.Services;
@@ -81,6 +82,10 @@ namespace Velocity.Shared.ViewModels
                 catch (OperationCanceledException)
                 {
                     progressVm.Status = "Cancelled " + dsle.Id + ".";
+                }
+                catch (Exception e)
+                {
+                    progressVm.Status = "Failed " + dsle.Id + ": " + e.GetUserMessage();
                 }
 
                 // Keeps the final status visible for two seconds before the entry leaves the

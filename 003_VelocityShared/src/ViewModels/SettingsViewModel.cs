@@ -65,13 +65,14 @@ namespace Velocity.Shared.ViewModels
             using (AppLog.ActionScope("Settings", "UpdateAll", null))
             {
                 // Disabled for the duration to prevent overlapping manual checks; cancellation is
-                // swallowed so the button is re-enabled, but other exceptions leave it disabled.
+                // swallowed and other failures are logged, so the button is re-enabled either way.
                 CheckAndUpdateNowEnabled = false;
                 try
                 {
                     await _updateService.CheckForUpdatesAsync(true, CancellationToken.None);
                 }
                 catch (OperationCanceledException) { }
+                catch (Exception e) { Log.Error(e, "Settings: the docset update check failed"); }
                 CheckAndUpdateNowEnabled = true;
             }
         }

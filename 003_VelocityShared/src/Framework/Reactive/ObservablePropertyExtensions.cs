@@ -29,9 +29,9 @@ namespace Velocity.Shared.Framework.Reactive
         public static IObservable<TResult> WatchProperty<T, TResult>(this IObservable<T> observable, MetaProperty<T, TResult> metaProp)
             where T : class, INotifyPropertyChanged
         {
-            // Switches to each new source as it arrives. A null source yields default(TResult),
-            // and earlier sources stay subscribed because SelectMany keeps them.
-            return observable.SelectMany(a => a != null ? new ObservableProperty<T, TResult>(a, metaProp) : Observable.Return(default(TResult)));
+            // Switches to each new source as it arrives and drops the one before. A null source
+            // yields default(TResult).
+            return observable.Select(a => a != null ? new ObservableProperty<T, TResult>(a, metaProp) : Observable.Return(default(TResult))).Switch();
         }
 
         internal static IObservable<TResult> ObservableOnPropertyChanged<T, TResult>(this T source, string propertyName, Func<T, TResult> func)
