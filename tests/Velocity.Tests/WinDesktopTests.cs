@@ -155,6 +155,20 @@ namespace Velocity.Tests
             Assert.True(SpinWait.SpinUntil(() => Search(new SearchRequest("arr")).SequenceEqual(new[] { "2:ArrayList" }), 10000));
         }
 
+        [Fact]
+        public async Task Search_IndexesADocsetQueuedAfterOneThatCannotBeRead()
+        {
+            var engine = new LuceneSearchEngine(Folders());
+            var two = new TestDocset(2, "two", "ArrayList");
+            // Written first, so the searches below never read the index while its first commit is written.
+            await engine.UpdateDocsetsAsync(new Tuple<Docset, int>[0]);
+
+            await engine.AddDocsetAsync(new TestDocset(1, "one", null));
+            await engine.AddDocsetAsync(two);
+
+            Assert.True(SpinWait.SpinUntil(() => engine.GetResults(new Docset[] { two }, new SearchRequest("arr")).Count == 1, 10000));
+        }
+
         private class TestDocset : Docset
         {
             private readonly string[] _names;

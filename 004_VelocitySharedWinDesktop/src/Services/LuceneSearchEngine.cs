@@ -162,7 +162,9 @@ namespace Velocity.Shared.WinDesktop.Services
 							nextOperation = _pendingOperations.Dequeue();
 						}
 
-						nextOperation();
+						// A failed operation is dropped; the ones queued after it still run.
+						try { nextOperation(); }
+						catch (Exception) { }
 					}
 				}
 			});
