@@ -100,7 +100,12 @@ namespace Velocity.Shared.WinDesktop.Services
 			using(var stream = typeof(Velocity.Shared.Services.IDocsetProvider).Assembly.GetManifestResourceStream(resourceName))
 			{
 				if(stream != null)
-					return Image.FromStream(stream);
+				{
+					// The image reads from its stream as long as it lives, so it gets a copy that stays open.
+					var copy = new MemoryStream();
+					stream.CopyTo(copy);
+					return Image.FromStream(copy);
+				}
 
 				return null;
 			}
