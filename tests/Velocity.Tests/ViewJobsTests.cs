@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -8,13 +9,17 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Autofac;
 using Autofac.Builder;
+using DevExpress.XtraBars.Ribbon;
 using Velocity.Shared;
+using Velocity.Shared.Framework;
 using Velocity.Shared.ProxyCredentials;
 using Velocity.Shared.Services;
 using Velocity.Shared.ViewModels;
 using Velocity.Shared.WinDesktop;
+using Velocity.Shared.WinDesktop.DevExpressUi;
 using Velocity.Shared.WinDesktop.Services;
 using Xunit;
 
@@ -135,6 +140,32 @@ namespace Velocity.Tests
                 Assert.Equal(new[] { "load http://docset.velocity/A.docset/index.html", "load http://docset.velocity/A.docset/other.html",
                     "load http://docset.velocity/A.docset/third.html", "open https://store.example/buy" }, _calls);
             }
+        }
+
+        [Fact]
+        public void ABackstagePageThatIsHiddenAgainDisposesItsView()
+        {
+            var page = new BackstageTabItemViewModel { Caption = "Settings", ViewModelFactory = () => Fake<IViewModel>(null) };
+            var vm = Fake<IBackstageViewModel>((name, args) => name == "get_BackstageItems" ? new ObservableCollection<BackstageItemViewModel> { page }
+                : name == "get_BackstageVisible" ? (object)true : null);
+            // The controls would put Mono's own context in place of the test's.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            var view = new UserControl();
+
+            OnUiContext(() =>
+            {
+                UiThread.Initialize();
+                var backstage = new BackstageViewControl { Visible = true };
+                using (new BackstageViewModelBinder(null, Fake<IViewManager>((name, args) => view), vm, new RibbonControl(), backstage))
+                {
+                    backstage.SelectedTab = backstage.Items.OfType<BackstageViewTabItem>().Single();
+                    Assert.Same(backstage, view.Parent.Parent);
+                    backstage.SelectedTab = null;
+                }
+            });
+            WindowsFormsSynchronizationContext.AutoInstall = true;
+
+            Assert.True(view.IsDisposed);
         }
 
         // ---- helpers ----

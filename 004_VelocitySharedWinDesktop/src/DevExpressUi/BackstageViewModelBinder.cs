@@ -251,7 +251,9 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi
                 else
                 {
                     // Hiding drops the view, so the content exists only while shown.
+                    var views = clientControl.Controls.Cast<Control>().ToList();
                     clientControl.Controls.Clear();
+                    views.ForEach(a => a.Dispose());
                 }
 
                 clientControl.ResumeLayout();
