@@ -58,7 +58,11 @@ namespace Velocity.Shared.WinDesktop.Services
 			if(image == null)
 				return null;
 
-			return ScaleResize(image, actualSize, actualSize);
+			var resized = ScaleResize(image, actualSize, actualSize);
+			// A resized copy replaces the loaded image; resource images belong to the resource manager and stay.
+			if(resized != image && parts[0] != "AppResource")
+				image.Dispose();
+			return resized;
 		}
 
 		public Image GetImage(byte[] image)
@@ -90,7 +94,10 @@ namespace Velocity.Shared.WinDesktop.Services
 			            ? Image.FromFile(path)
 			            : (id == "Unknown" ? null : GetDashTypeIcon("Unknown", hiDpi));
 
-			return CenterResize(icon, size, size);
+			var resized = CenterResize(icon, size, size);
+			if(resized != icon)
+				icon.Dispose();
+			return resized;
 		}
 
 		private Image GetDashOtherIcon(string id, bool hiDpi)
