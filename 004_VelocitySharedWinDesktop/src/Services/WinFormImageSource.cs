@@ -163,6 +163,7 @@ namespace Velocity.Shared.WinDesktop.Services
 			thumbGraph.CompositingQuality = CompositingQuality.HighQuality;
 			thumbGraph.SmoothingMode = SmoothingMode.HighQuality;
 			thumbGraph.DrawImage(image, 0, 0, newWidth, newHeight);
+			thumbGraph.Dispose();
 
 			return newImage;
 		}
