@@ -40,7 +40,7 @@ namespace Velocity.Shared.WinDesktop.Services
 		const int IndexVersion = 5;
 		readonly PerFieldAnalyzerWrapper _analyzer;
 		readonly Directory _directory;
-        readonly ISubject<Tuple<int,int>> _whenDocsetIndexed = new Subject<Tuple<int,int>>();
+        readonly ISubject<Tuple<int,int>> _whenDocsetIndexed = Subject.Synchronize(new Subject<Tuple<int,int>>());
 		readonly object _writerLock = new object();
 		RefCountDisposable _writerDisposable;
 		IndexWriter _indexWriter;
