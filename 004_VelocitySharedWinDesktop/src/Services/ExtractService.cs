@@ -140,7 +140,7 @@ namespace Velocity.Shared.WinDesktop.Services {
                     var i = paxField.IndexOf(' ');
                     // The check of i + 7 requires "path=" followed by at least one character
                     // before Substring is called.
-                    if (i == -1 || paxField.Length <= (i + 7) || paxField.Substring(i + 1, 4) != "path")
+                    if (i == -1 || paxField.Length < (i + 7) || paxField.Substring(i + 1, 4) != "path")
                         continue;
 
                     return paxField.Substring(i + 6);
