@@ -20,14 +20,15 @@ namespace Velocity.Shared.WinDesktop.Services
 		/// </summary>
 		public IEnumerable<string> GetFilePathsToOpen(OpenFileDialogInputArgs args)
 		{
-			var dualog = new OpenFileDialog
+			using (var dualog = new OpenFileDialog
 			{
 				Filter = FileDialogFileType.GetFilterForTypes(args.Types),
 				FilterIndex = 1
-			};
-
-			if (dualog.ShowDialog(_mainWindow) == DialogResult.OK)
-				return dualog.FileNames;
+			})
+			{
+				if (dualog.ShowDialog(_mainWindow) == DialogResult.OK)
+					return dualog.FileNames;
+			}
 
 			return Enumerable.Empty<string>();
 		}
