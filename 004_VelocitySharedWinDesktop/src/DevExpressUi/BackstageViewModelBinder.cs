@@ -266,6 +266,9 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi
         public void Dispose()
         {
             _subs.Dispose();
+            _backstageViewControl.VisibleChanged -= BackstageViewControlVisibleChanged;
+            _ribbon.BeforeApplicationButtonContentControlShow -= RibbonBeforeApplicationButtonContentControlShow;
+            _ribbon.AfterApplicationButtonContentControlHidden -= RibbonAfterApplicationButtonContentControlHidden;
         }
     }
 }
