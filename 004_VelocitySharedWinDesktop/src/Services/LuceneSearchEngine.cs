@@ -40,7 +40,7 @@ namespace Velocity.Shared.WinDesktop.Services
 		const int IndexVersion = 5;
 		readonly PerFieldAnalyzerWrapper _analyzer;
 		readonly Directory _directory;
-        readonly ISubject<Tuple<int,int>> _whenDocsetIndexed = new Subject<Tuple<int,int>>();
+        readonly ISubject<Tuple<int,int>> _whenDocsetIndexed = Subject.Synchronize(new Subject<Tuple<int,int>>());
 		readonly object _writerLock = new object();
 		RefCountDisposable _writerDisposable;
 		IndexWriter _indexWriter;
@@ -162,7 +162,9 @@ namespace Velocity.Shared.WinDesktop.Services
 							nextOperation = _pendingOperations.Dequeue();
 						}
 
-						nextOperation();
+						// A failed operation is dropped; the ones queued after it still run.
+						try { nextOperation(); }
+						catch (Exception) { }
 					}
 				}
 			});

@@ -58,7 +58,11 @@ namespace Velocity.Shared.WinDesktop.Services
 			if(image == null)
 				return null;
 
-			return ScaleResize(image, actualSize, actualSize);
+			var resized = ScaleResize(image, actualSize, actualSize);
+			// A resized copy replaces the loaded image; resource images belong to the resource manager and stay.
+			if(resized != image && parts[0] != "AppResource")
+				image.Dispose();
+			return resized;
 		}
 
 		public Image GetImage(byte[] image)
@@ -90,7 +94,10 @@ namespace Velocity.Shared.WinDesktop.Services
 			            ? Image.FromFile(path)
 			            : (id == "Unknown" ? null : GetDashTypeIcon("Unknown", hiDpi));
 
-			return CenterResize(icon, size, size);
+			var resized = CenterResize(icon, size, size);
+			if(resized != icon)
+				icon.Dispose();
+			return resized;
 		}
 
 		private Image GetDashOtherIcon(string id, bool hiDpi)
@@ -100,7 +107,12 @@ namespace Velocity.Shared.WinDesktop.Services
 			using(var stream = typeof(Velocity.Shared.Services.IDocsetProvider).Assembly.GetManifestResourceStream(resourceName))
 			{
 				if(stream != null)
-					return Image.FromStream(stream);
+				{
+					// The image reads from its stream as long as it lives, so it gets a copy that stays open.
+					var copy = new MemoryStream();
+					stream.CopyTo(copy);
+					return Image.FromStream(copy);
+				}
 
 				return null;
 			}
@@ -151,6 +163,7 @@ namespace Velocity.Shared.WinDesktop.Services
 			thumbGraph.CompositingQuality = CompositingQuality.HighQuality;
 			thumbGraph.SmoothingMode = SmoothingMode.HighQuality;
 			thumbGraph.DrawImage(image, 0, 0, newWidth, newHeight);
+			thumbGraph.Dispose();
 
 			return newImage;
 		}
