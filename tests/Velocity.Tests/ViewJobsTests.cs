@@ -25,10 +25,15 @@ using Xunit;
 
 namespace Velocity.Tests
 {
+    // The backstage test sets the process's UI context and WinForms' AutoInstall for a moment.
+    [CollectionDefinition(nameof(ViewJobsTests), DisableParallelization = true)]
+    public class ViewJobsCollection { }
+
     /// <summary>
     /// The jobs behind the backstage views and the trial reminder, through the view models and
     /// services as the container joins them; only the dialogs and the browser launcher are fakes.
     /// </summary>
+    [Collection(nameof(ViewJobsTests))]
     public class ViewJobsTests : IDisposable
     {
         private readonly string _root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "velocity-viewjobs-" + Guid.NewGuid().ToString("N"))).FullName;
