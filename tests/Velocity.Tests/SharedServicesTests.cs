@@ -180,7 +180,7 @@ namespace Velocity.Tests
         // ---- SettingsService ----
 
         [Fact]
-        public void MalformedSettingsFileGivesTheDefaults()
+        public async Task MalformedSettingsFileGivesTheDefaults()
         {
             File.WriteAllText(Path.Combine(_folders.GetFolder(FolderId.UserData).Path, "Settings.json"), "{ \"AutoUpdateDocsets\": ");
             var service = new SettingsService(_folders);
@@ -188,8 +188,8 @@ namespace Velocity.Tests
             service.Start();
 
             var read = Task.Run(() => service.Settings);
-            Assert.True(read.Wait(10000), "The settings were never ready.");
-            Assert.True(read.Result.AutoUpdateDocsets);
+            Assert.Same(read, await Task.WhenAny(read, Task.Delay(10000)));
+            Assert.True((await read).AutoUpdateDocsets);
         }
 
         // ---- SharedModule ----
