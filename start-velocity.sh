@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts the built program (001_Velocity/bin/Debug/net48/Velocity.exe) under Mono with what it needs
+# Starts the built program (Velocity/bin/Debug/net48/Velocity.exe) under Mono with what it needs
 # from stubs/: the local server standing in for the docset mirrors and the update server
 # (stubs/server, reached through http_proxy/https_proxy, its certificate trusted with cert-sync),
 # the msiexec/xdg-open/explorer.exe stand-ins (stubs/bin first on PATH) and MONO_IOMAP=all for the
@@ -10,7 +10,7 @@
 # VELOCITY_STUB_SERVER_LOG (requests seen by the server; default /tmp/velocity-stub-server.log).
 set -euo pipefail
 repo="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
-exe="$repo/001_Velocity/bin/Debug/net48/Velocity.exe"
+exe="$repo/Velocity/bin/Debug/net48/Velocity.exe"
 [ -f "$exe" ] || { echo "$exe not found: build first (see README)" >&2; exit 1; }
 if [ -z "${DISPLAY:-}" ]; then
 	exec xvfb-run -a bash "$0" "$@"

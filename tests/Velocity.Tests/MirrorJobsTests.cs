@@ -59,7 +59,7 @@ namespace Velocity.Tests
             Platform.PListProvider = new PListProvider();
             Platform.SqlitePlatform = new SQLite.Net.Platform.Win32.SQLitePlatformWin32();
             _folders.AddFolder(FolderId.Docsets, Path.Combine(_root, "Docsets"));
-            _folders.AddFolder(FolderId.Resources, Path.Combine(RepoRoot(), "001_Velocity", "Resources"));
+            _folders.AddFolder(FolderId.Resources, Path.Combine(RepoRoot(), "Velocity", "Resources"));
             _folders.AddFolder(FolderId.Local, _root);
             _folders.CreateFoldersAsync().Wait();
             AutoUpdate(false);
@@ -84,7 +84,7 @@ namespace Velocity.Tests
                 var vm = c.Resolve<AddDashDocsetsViewModel>();
                 vm.Initialize();
                 await vm.Initialized;
-                Assert.Equal(JArray.Parse(File.ReadAllText(Path.Combine(RepoRoot(), "001_Velocity", "Resources", "DashFeeds.json"))).Count, vm.Docsets.Count);
+                Assert.Equal(JArray.Parse(File.ReadAllText(Path.Combine(RepoRoot(), "Velocity", "Resources", "DashFeeds.json"))).Count, vm.Docsets.Count);
                 var nimbus = vm.Docsets.Single(d => d.Title == "Nimbus");
 
                 vm.Download(nimbus);

@@ -128,7 +128,7 @@ namespace Velocity.Tests
         [Fact]
         public async Task FeedComesFromAWorkingMirrorAndDownloadsFallBack()
         {
-            File.Copy(Path.Combine(RepoRoot(), "001_Velocity", "Resources", "DashFeeds.json"), Path.Combine(_folders.GetFolder(FolderId.Resources).Path, "DashFeeds.json"));
+            File.Copy(Path.Combine(RepoRoot(), "Velocity", "Resources", "DashFeeds.json"), Path.Combine(_folders.GetFolder(FolderId.Resources).Path, "DashFeeds.json"));
             var requests = new List<string>();
             using (var server = new Server(url =>
             {
