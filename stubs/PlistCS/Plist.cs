@@ -1,5 +1,4 @@
-// Stand-in for PlistCS (Plist.readPlist): parses a property list through plist-cil. The enum
-// plistType lives in Velocity.Shared.
+// Stand-in for PlistCS (Plist.readPlist): parses a property list through plist-cil.
 using System.IO;
 using Claunia.PropertyList;
 

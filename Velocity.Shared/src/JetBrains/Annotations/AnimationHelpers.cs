@@ -1,4 +1,0 @@
-namespace PlistCS
-{
-    public enum plistType { Auto, Binary, Xml }
-}
