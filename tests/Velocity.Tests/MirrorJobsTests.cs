@@ -250,7 +250,7 @@ namespace Velocity.Tests
         }
 
         [Fact]
-        public void IsValidDocsetReponse_RefusesAnArchiveServedAsAnotherContentType()
+        public void IsValidDocsetResponse_RefusesAnArchiveServedAsAnotherContentType()
         {
             HttpResponseMessage Response(string contentType) => new HttpResponseMessage(HttpStatusCode.OK)
             {
@@ -258,8 +258,8 @@ namespace Velocity.Tests
                 RequestMessage = new HttpRequestMessage(HttpMethod.Get, "http://london.kapeli.com/feeds/zzz/user_contributed/build/Marmot/Marmot.tgz"),
             };
 
-            Assert.True(KapeliHostService.IsValidDocsetReponse(Response("application/x-tar"), "Marmot"));
-            Assert.False(KapeliHostService.IsValidDocsetReponse(Response("text/html"), "Marmot"));
+            Assert.True(KapeliHostService.IsValidDocsetResponse(Response("application/x-tar"), "Marmot"));
+            Assert.False(KapeliHostService.IsValidDocsetResponse(Response("text/html"), "Marmot"));
         }
 
         [Fact]

@@ -150,7 +150,7 @@ namespace Velocity.Shared.Dash
                 // failed validation is released before the next host is tried.
                 response?.Dispose();
                 response = await this._httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
-                if (KapeliHostService.IsValidDocsetReponse(response, PathUtils.GetFileNameWithoutExtension(providerData.ArchivePath)))
+                if (KapeliHostService.IsValidDocsetResponse(response, PathUtils.GetFileNameWithoutExtension(providerData.ArchivePath)))
                     return response;
             }
 

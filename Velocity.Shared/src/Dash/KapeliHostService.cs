@@ -51,7 +51,7 @@ namespace Velocity.Shared.Dash
             return results;
         }
 
-        public static bool IsValidDocsetReponse(HttpResponseMessage response, string filename) =>
+        public static bool IsValidDocsetResponse(HttpResponseMessage response, string filename) =>
             response.IsSuccessStatusCode &&
             response.Content.Headers.ContentType.MediaType == "application/x-tar" &&
             filename == PathUtils.GetFileNameWithoutExtension(response.RequestMessage.RequestUri);
