@@ -69,7 +69,7 @@ namespace Velocity.Shared.ViewModels
             // Internal entries are never downloaded; the user gets guidance instead.
             if (docsetFeed.Internal)
             {
-                HandlerInternalDocset(docsetFeed);
+                HandleInternalDocset(docsetFeed);
                 return;
             }
 
@@ -79,7 +79,7 @@ namespace Velocity.Shared.ViewModels
         /// <summary>
         /// A redirect alert and the platform alert can both be shown for one entry.
         /// </summary>
-        private void HandlerInternalDocset(DocsetFeedEntry docsetFeed)
+        private void HandleInternalDocset(DocsetFeedEntry docsetFeed)
         {
             if (!string.IsNullOrEmpty(docsetFeed.Redirect))
             {
