@@ -166,7 +166,7 @@ namespace Velocity.Tests
 
             using (var reader = await strategy.OpenAsync(_dir))
             {
-                Assert.Equal("INDEX.html", reader.FindFirstMatchAsync(new[] { "missing.html", "INDEX.html" }));
+                Assert.Equal("INDEX.html", reader.FindFirstMatch(new[] { "missing.html", "INDEX.html" }));
                 Assert.Null(reader.GetResourceReader("Documents/missing.html"));
                 var content = new MemoryStream();
                 reader.GetResourceReader("Documents/index.html")(content);

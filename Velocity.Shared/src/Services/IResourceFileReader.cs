@@ -13,7 +13,7 @@ namespace Velocity.Shared.Services
         /// Searches for the first path that exists and returns that path.
         /// </summary>
         /// <returns>The path or null if none exist</returns>
-        string FindFirstMatchAsync(IList<string> pathsToTry);
+        string FindFirstMatch(IList<string> pathsToTry);
         /// <summary>
         /// Returns a callback that writes the resource at the path into a stream.
         /// </summary>

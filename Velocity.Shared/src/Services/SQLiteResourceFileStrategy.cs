@@ -125,7 +125,7 @@ namespace Velocity.Shared.Services
 				_conn = new SQLiteConnection(Platform.SqlitePlatform, Path.Combine(resourcesPath, ResourcesDbName), SQLiteOpenFlags.ReadOnly, false);
 			}
 
-			public string FindFirstMatchAsync(IList<string> pathsToTry)
+			public string FindFirstMatch(IList<string> pathsToTry)
 			{
 				foreach (string path in pathsToTry)
 				{

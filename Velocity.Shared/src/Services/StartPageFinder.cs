@@ -60,7 +60,7 @@ namespace Velocity.Shared.Services
 			{
 				// The first candidate present in the resources wins, so list order matters. Null
 				// is returned if none exists.
-				return reader.FindFirstMatchAsync(pathsToTry);
+				return reader.FindFirstMatch(pathsToTry);
 			}
 		}
 
