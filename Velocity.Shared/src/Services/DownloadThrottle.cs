@@ -26,12 +26,12 @@ namespace Velocity.Shared.Services
         /// <summary>
         /// Creates the <see cref="DownloadThrottle"/>.
         /// </summary>
-        /// <param name="maxConcurrentInstalls">The number of concurrent downloads threads which can be executed.</param>
-        public DownloadThrottle(int maxConcurrentInstalls)
+        /// <param name="maxConcurrentDownloads">The number of concurrent downloads threads which can be executed.</param>
+        public DownloadThrottle(int maxConcurrentDownloads)
         {
             // AsyncSemaphore takes a starting count; a count of zero makes every WaitAsync wait
             // until Release is called.
-            _downloadThrottle = new AsyncSemaphore(maxConcurrentInstalls);
+            _downloadThrottle = new AsyncSemaphore(maxConcurrentDownloads);
         }
 
         /// <summary>
