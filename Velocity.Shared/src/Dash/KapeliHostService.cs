@@ -87,10 +87,10 @@ namespace Velocity.Shared.Dash
         {
             int requestLength;
 
-            HostLatency obj;
-            if (_hostLatency.TryGetValue(host, out obj) && obj.LastChecked.AddMinutes(20) > DateTimeOffset.Now)
+            HostLatency latency;
+            if (_hostLatency.TryGetValue(host, out latency) && latency.LastChecked.AddMinutes(20) > DateTimeOffset.Now)
             {
-                requestLength = obj.RequestLengthInMilliseconds;
+                requestLength = latency.RequestLengthInMilliseconds;
             }
             else
             {

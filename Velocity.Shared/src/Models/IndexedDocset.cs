@@ -40,7 +40,7 @@ namespace Velocity.Shared.Models
             // Throws InvalidCastException for entry types not produced by this class.
             var et = (IndexedDocsetEntryType)entryType;
             using (var db = OpenDatabase(_folder))
-                return et.DbEntryTypes.SelectMany(et2 => db.GetEntries(et2).Select(e => FromDbEntry(et2, e))).ToArray();
+                return et.DbEntryTypes.SelectMany(dbEntryType => db.GetEntries(dbEntryType).Select(e => FromDbEntry(dbEntryType, e))).ToArray();
         }
 
         private DocsetEntry FromDbEntry(string entryType, DocsetDbEntry dbEntry)

@@ -73,10 +73,10 @@ namespace Velocity.Shared.ProxyCredentials
 						await SaveCredentialsAsync ();
 					return response;
 				} catch (HttpRequestException ex) {
-					var ex2 = ex.InnerException as WebException;
-					if (ex2 == null)
+					var webException = ex.InnerException as WebException;
+					if (webException == null)
 						throw;
-					var resp = ex2.Response as HttpWebResponse;
+					var resp = webException.Response as HttpWebResponse;
 					if (resp == null)
 						throw;
 					if (resp.StatusCode != HttpStatusCode.ProxyAuthenticationRequired)

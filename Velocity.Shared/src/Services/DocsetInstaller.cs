@@ -221,9 +221,9 @@ namespace Velocity.Shared.Services
                     else
                         return String.Format ("Dash\\{0}.docset", cid);
                 case "DashUserContrib":
-                    string version2 = DashFeedService.GetApiVersion (cid, entry.Version);
-                    if (!String.IsNullOrWhiteSpace (version2))
-                        return String.Format ("DashUserContrib\\{0}_(v{1}).docset", cid, version2);
+                    string userContribVersion = DashFeedService.GetApiVersion (cid, entry.Version);
+                    if (!String.IsNullOrWhiteSpace (userContribVersion))
+                        return String.Format ("DashUserContrib\\{0}_(v{1}).docset", cid, userContribVersion);
                     else
                         return String.Format ("DashUserContrib\\{0}.docset", cid);
                 case "Import":
