@@ -47,8 +47,7 @@ namespace Velocity.Shared.Dash
                 times[t.Item2] - fastestTime < 30L
                     ? fastestTime
                     : times[t.Item2]);
-            var results = hostAndTime.Select(t => t.Item1).ToList();
-            return results;
+            return hostAndTime.Select(t => t.Item1).ToList();
         }
 
         public static bool IsValidDocsetResponse(HttpResponseMessage response, string filename) =>

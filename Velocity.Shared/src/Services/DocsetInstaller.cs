@@ -75,14 +75,12 @@ namespace Velocity.Shared.Services
             // No existing icon id is passed here, unlike the entry-based installs.
             Task<string> docsetIconIdTask = _iconFinder.GetDocsetIconId (installPath, null);
 
-            VM.DocsetInstallResult result = new VM.DocsetInstallResult () {
+            return new VM.DocsetInstallResult () {
                 InstallPath = installPath,
                 StartPageUrl = await startPageUrlTask,
                 IconId = await docsetIconIdTask,
                 StorageVersion = 1,
             };
-
-            return result;
         }
 
         /// <summary>

@@ -332,16 +332,15 @@ namespace Velocity.Shared.ViewModels
         {
             // A failure is passed to the interaction service, which lets the user choose whether
             // the fetch is tried again.
-            var feedInfo = await Patterns.OptionalRetryAsync(() => _feedService.GetOnlineFeedInfo(httpClient, feedEntry),
+            return await Patterns.OptionalRetryAsync(() => _feedService.GetOnlineFeedInfo(httpClient, feedEntry),
                 // any exception handled via UI.
                 e => _interactionService.OnGetFeedInfoException(feedEntry.FriendlyName, e)
             );
-            return feedInfo;
         }
 
         private async Task<string> DownloadAsync(HttpClient httpClient, DocsetViewModel dsvm, DashOnlineFeedInfo feedInfo, IFolder docsetFolder)
         {
-            var fileName = await Patterns.OptionalRetryAsync(async () =>
+            return await Patterns.OptionalRetryAsync(async () =>
                 {
                     // The throttle limits how many downloads run at once. The wait cannot be
                     // canceled, so a caller stays queued until a slot frees up.
@@ -369,7 +368,6 @@ namespace Velocity.Shared.ViewModels
                 // Any exception handled via UI.
                 e => _interactionService.OnDownloadException(dsvm.Title, e)
             );
-            return fileName;
         }
 
         private async Task InstallAsync(DocsetViewModel dsvm, string fileName, IFolder docsetFolder, DocsetLibraryEntry dsle)
