@@ -595,9 +595,8 @@ namespace Velocity
         {
             switch (keyData)
             {
-                // LButton|Back|Control equals Ctrl+Tab (1|8 = 9, which is Tab). It toggles focus
-                // between the browser and the form's active control.
-                case Keys.LButton | Keys.Back | Keys.Control:
+                // Ctrl+Tab toggles focus between the browser and the form's active control.
+                case Keys.Tab | Keys.Control:
                     if (browserSource != null)
                         UiThread.Queue(() => ActiveControl.Focus());
                     else if (Browser != null)
@@ -621,14 +620,12 @@ namespace Velocity
                     return true;
 
                 case Keys.BrowserBack:
-                // LButton|MButton|Space|Alt is Alt+Left (0x01|0x04|0x20 = 0x25).
-                case Keys.LButton | Keys.MButton | Keys.Space | Keys.Alt:
+                case Keys.Left | Keys.Alt:
                     UiThread.Queue(() => _vm.NavBackward());
                     return true;
 
                 case Keys.BrowserForward:
-                // LButton|RButton|MButton|Space|Alt is Alt+Right (0x27).
-                case Keys.LButton | Keys.RButton | Keys.MButton | Keys.Space | Keys.Alt:
+                case Keys.Right | Keys.Alt:
                     UiThread.Queue(() => _vm.NavForward());
                     return true;
             }
@@ -675,10 +672,9 @@ namespace Velocity
                     e.SuppressKeyPress = true;
                     break;
 
-                // These two cases are Ctrl+Left and Ctrl+Right (0x25 and 0x27 plus Control). They
-                // are swallowed so they do not act on the tree.
-                case Keys.Space | Keys.MButton | Keys.LButton | Keys.Control:
-                case Keys.Space | Keys.RButton | Keys.MButton | Keys.LButton | Keys.Control:
+                // Ctrl+Left and Ctrl+Right are swallowed so they do not act on the tree.
+                case Keys.Left | Keys.Control:
+                case Keys.Right | Keys.Control:
                     e.SuppressKeyPress = true;
                     break;
             }
