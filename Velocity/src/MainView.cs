@@ -48,7 +48,7 @@ namespace Velocity
         private bool _inActiveKeywordsChanged;
         private bool _inVmFindTextChanged;
         private CefWebBrowserVmBridge _webBrowserVmBridge;
-        private string _updatingSeachTextFromView;
+        private string _updatingSearchTextFromView;
         private bool _viewFindIsHiding;
         internal CefWebBrowser _webBrowser;
         private MainViewModel _vm;
@@ -180,7 +180,7 @@ namespace Velocity
             // OnSearchTextChanged). Without it, each keystroke would come back, reset the caret
             // and refocus the box mid-typing.
             _subs.Add(_vm.WatchProperty(a => a.SearchText)
-                          .Where(t => t != _updatingSeachTextFromView)
+                          .Where(t => t != _updatingSearchTextFromView)
                           .ObserveOnUiThread()
                           .Subscribe(OnVmSearchTextChanged));
             _subs.Add(_vm.WatchProperty(a => a.FindText)
@@ -284,9 +284,9 @@ namespace Velocity
             // Set before the assignment and cleared after it, so the SearchText subscription can
             // recognise and skip this value. It only works if the VM raises the change
             // synchronously inside the setter.
-            _updatingSeachTextFromView = text;
+            _updatingSearchTextFromView = text;
             _vm.SearchText = text;
-            _updatingSeachTextFromView = null;
+            _updatingSearchTextFromView = null;
         }
 
         private void OnVmSearchTextChanged(string text)
