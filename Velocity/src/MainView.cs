@@ -309,7 +309,7 @@ namespace Velocity
 
         public async Task SetupWebBrowser()
         {
-            var backstageViewControl = _splitContainer.Panel2;
+            var browserPanel = _splitContainer.Panel2;
             _webBrowser = _cefWebBrowserFactory();
 
             _webBrowserVmBridge.Attach(_webBrowser, _vm);
@@ -331,8 +331,8 @@ namespace Velocity
             _webBrowser.Dock = DockStyle.Fill;
             _webBrowser.StartUrl = _vm.Url;
 
-            backstageViewControl.Controls.Add(_webBrowser);
-            backstageViewControl.Controls.SetChildIndex(_webBrowser, 0);
+            browserPanel.Controls.Add(_webBrowser);
+            browserPanel.Controls.SetChildIndex(_webBrowser, 0);
             _findFlyout.OwnerControl = _webBrowser;
 
             // The browser stays hidden until the first load finishes, which avoids showing an
