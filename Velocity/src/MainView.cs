@@ -547,15 +547,15 @@ namespace Velocity
             return _imageSource.GetImage(imageId, 16);
         }
 
-        private void OnStatusMessageChanged(string s)
+        private void OnStatusMessageChanged(string message)
         {
             // The status text gets 1–3 trailing dots that cycle with each progress tick:
             // "Loading." then "Loading.." then "Loading...".
-            _sbLeft.Caption = s + new string('.', _dotSuffix);
+            _sbLeft.Caption = message + new string('.', _dotSuffix);
 
             // An empty message means idle. The pane shows "Ready", the taskbar progress is
             // cleared, and the dot count is reset.
-            if (string.IsNullOrEmpty(s))
+            if (string.IsNullOrEmpty(message))
             {
                 _sbLeft.Caption = "Ready";
                 _taskbarAssistant.ProgressMode = DevExpress.Utils.Taskbar.Core.TaskbarButtonProgressMode.NoProgress;
@@ -565,12 +565,12 @@ namespace Velocity
             StatusBar.Refresh();
         }
 
-        private void OnProgressChanged(int i)
+        private void OnProgressChanged(int progress)
         {
-            if (i > 0)
+            if (progress > 0)
             {
                 _taskbarAssistant.ProgressMode = DevExpress.Utils.Taskbar.Core.TaskbarButtonProgressMode.Normal;
-                _taskbarAssistant.ProgressCurrentValue = i;
+                _taskbarAssistant.ProgressCurrentValue = progress;
             }
 
             if (!string.IsNullOrEmpty(_vm.StatusMessage))
