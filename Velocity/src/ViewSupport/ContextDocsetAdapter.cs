@@ -73,9 +73,7 @@ namespace Velocity.ViewSupport
 			var index = GetImageIndex(sources[0].IconId);
 
 			// The item value is the first docset's keyword in lower case.
-			var item = new ImageComboBoxItem(caption, sources[0].Keyword.ToLowerInvariant(), index);
-
-			return item;
+			return new ImageComboBoxItem(caption, sources[0].Keyword.ToLowerInvariant(), index);
 		}
 
 		private int GetImageIndex(string imageId)
