@@ -100,7 +100,7 @@ namespace Velocity.Views
 			_colIcon.Width = _scaleService.ScalePixel (46);
 			// The icon width is recomputed from the fixed base of 46 so it never compounds. The
 			// action width is multiplied by the factor on each call, e.g. 110 × 1.5 = 165.
-			_colAction.Width = (int)Math.Round ((double)(_colAction.Width * factor.Width));
+			_colAction.Width = (int)Math.Round (_colAction.Width * factor.Width);
 		}
 
 		protected override void OnGotFocus (EventArgs e)
