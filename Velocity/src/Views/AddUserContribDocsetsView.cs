@@ -51,9 +51,9 @@ namespace Velocity.Views
 			);
 			_searchEdit.Properties.Buttons [0].Image = searchButtonImage;
 
-			var titleStyle = _colTitle.AppearanceCell.Font;
+			var cellFont = _colTitle.AppearanceCell.Font;
 			// The title font is one point larger than the cell font, and bold.
-			var boldTitleFont = new Font (titleStyle.FontFamily, titleStyle.SizeInPoints + 1, FontStyle.Bold);
+			var boldTitleFont = new Font (cellFont.FontFamily, cellFont.SizeInPoints + 1, FontStyle.Bold);
 
 			_riTitle.Appearance.Font = boldTitleFont;
 			_riTitle.Appearance.TextOptions.VAlignment = VertAlignment.Center;
