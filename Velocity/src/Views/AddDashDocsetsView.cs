@@ -85,8 +85,8 @@ namespace Velocity.Views
             if (IsDisposed) return;
             // Several docsets can share one ImageId; Distinct keeps ToDictionary from throwing on
             // duplicate keys and loads each icon once.
-            var distinct = from a in vm.Docsets select a.ImageId;
-            _images = distinct
+            var imageIds = from a in vm.Docsets select a.ImageId;
+            _images = imageIds
                 .Distinct()
                 .ToDictionary(
                     id => id,
