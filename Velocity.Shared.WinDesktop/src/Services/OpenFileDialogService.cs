@@ -20,14 +20,14 @@ namespace Velocity.Shared.WinDesktop.Services
 		/// </summary>
 		public IEnumerable<string> GetFilePathsToOpen(OpenFileDialogInputArgs args)
 		{
-			using (var dualog = new OpenFileDialog
+			using (var dialog = new OpenFileDialog
 			{
 				Filter = FileDialogFileType.GetFilterForTypes(args.Types),
 				FilterIndex = 1
 			})
 			{
-				if (dualog.ShowDialog(_mainWindow) == DialogResult.OK)
-					return dualog.FileNames;
+				if (dialog.ShowDialog(_mainWindow) == DialogResult.OK)
+					return dialog.FileNames;
 			}
 
 			return Enumerable.Empty<string>();
