@@ -24,7 +24,7 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi {
         /// </summary>
         private void InitializeComponent() {
             this.lblTitle = new DevExpress.XtraEditors.LabelControl();
-            this.lbAuthorlLink = new Velocity.Shared.WinDesktop.DevExpressUi.NoHandHyperlinkLabelControl();
+            this.lblAuthorLink = new Velocity.Shared.WinDesktop.DevExpressUi.NoHandHyperlinkLabelControl();
             this.lblBy = new DevExpress.XtraEditors.LabelControl();
             this.SuspendLayout();
             // 
@@ -39,20 +39,20 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi {
             this.lblTitle.TabIndex = 0;
             this.lblTitle.Text = "Title";
             // 
-            // lbAuthorlLink
+            // lblAuthorLink
             // 
-            this.lbAuthorlLink.Appearance.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
-            this.lbAuthorlLink.Appearance.LinkColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
-            this.lbAuthorlLink.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Center;
-            this.lbAuthorlLink.Appearance.VisitedColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
-            this.lbAuthorlLink.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Horizontal;
-            this.lbAuthorlLink.Dock = System.Windows.Forms.DockStyle.Left;
-            this.lbAuthorlLink.Location = new System.Drawing.Point(106, 0);
-            this.lbAuthorlLink.Margin = new System.Windows.Forms.Padding(0);
-            this.lbAuthorlLink.Name = "lbAuthorlLink";
-            this.lbAuthorlLink.Size = new System.Drawing.Size(212, 32);
-            this.lbAuthorlLink.TabIndex = 1;
-            this.lbAuthorlLink.Text = "Author";
+            this.lblAuthorLink.Appearance.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
+            this.lblAuthorLink.Appearance.LinkColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
+            this.lblAuthorLink.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Center;
+            this.lblAuthorLink.Appearance.VisitedColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
+            this.lblAuthorLink.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Horizontal;
+            this.lblAuthorLink.Dock = System.Windows.Forms.DockStyle.Left;
+            this.lblAuthorLink.Location = new System.Drawing.Point(106, 0);
+            this.lblAuthorLink.Margin = new System.Windows.Forms.Padding(0);
+            this.lblAuthorLink.Name = "lblAuthorLink";
+            this.lblAuthorLink.Size = new System.Drawing.Size(212, 32);
+            this.lblAuthorLink.TabIndex = 1;
+            this.lblAuthorLink.Text = "Author";
             // 
             // lblBy
             // 
@@ -71,7 +71,7 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi {
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(12F, 25F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.Controls.Add(this.lbAuthorlLink);
+            this.Controls.Add(this.lblAuthorLink);
             this.Controls.Add(this.lblBy);
             this.Controls.Add(this.lblTitle);
             this.Margin = new System.Windows.Forms.Padding(0);
@@ -85,6 +85,6 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi {
 
         private DevExpress.XtraEditors.LabelControl lblTitle;
         private DevExpress.XtraEditors.LabelControl lblBy;
-        private NoHandHyperlinkLabelControl lbAuthorlLink;
+        private NoHandHyperlinkLabelControl lblAuthorLink;
     }
 }

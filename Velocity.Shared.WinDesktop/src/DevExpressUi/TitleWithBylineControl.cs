@@ -16,7 +16,7 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi {
             InitializeComponent();
             lblTitle.Appearance.Font = font;
        
-            lbAuthorlLink.HyperlinkClick +=
+            lblAuthorLink.HyperlinkClick +=
                 (s, e) =>{
                     // Reads _linkUrl at click time, so it passes the address from the latest
                     // EditValue, or null before any is set.
@@ -90,7 +90,7 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi {
                 var val = ((string) value).Split(';');
                 lblTitle.Text = val[0];
                 _linkUrl = val[1];
-                lbAuthorlLink.Text = val[2];
+                lblAuthorLink.Text = val[2];
 
                 System.Drawing.Size titleSize;
                 using (var g = CreateGraphics()) {
