@@ -20,7 +20,7 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi
         /// </summary>
         public override string EditorTypeName
         {
-            get { return "MyButtonEdit"; }
+            get { return RepositoryItemExtendedButtonEdit.ExtendedButtonEditName; }
         }
 
         /// <summary>
