@@ -107,7 +107,7 @@ namespace Velocity.Shared.WinDesktop.Services {
                                 }
                             }
                             else
-                                resourceFileWriter.AddResource(resourcePath, (Action<Stream>)reader.Read);
+                                resourceFileWriter.AddResource(resourcePath, reader.Read);
                         }
 
                         // With 512 MB read out of 1 GB compressed, this reports 50.
