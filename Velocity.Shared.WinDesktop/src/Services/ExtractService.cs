@@ -156,10 +156,10 @@ namespace Velocity.Shared.WinDesktop.Services {
 
         // Files in docsets whose names begin with '._' are considered Mac Resource Fork metadata files that store information not relevant to Dash/Velocity.
         private bool IsMacResourceFile(string filePath) {
-            var fileName = filePath.LastIndexOf(TarPathSeparator) + 1;
-            // fileName is the index just after the last '/', or 0 if there is none; "a/._b" is a
+            var nameStart = filePath.LastIndexOf(TarPathSeparator) + 1;
+            // nameStart is the index just after the last '/', or 0 if there is none; "a/._b" is a
             // match.
-            return ((fileName + 1) < filePath.Length) && (filePath[fileName] == '.') && (filePath[fileName + 1] == '_');
+            return ((nameStart + 1) < filePath.Length) && (filePath[nameStart] == '.') && (filePath[nameStart + 1] == '_');
         }
 
         private void CheckNotEmpty(bool notEmpty) {
