@@ -102,8 +102,8 @@ namespace Velocity.Shared.WinDesktop.Services {
                             // Files directly in Resources are written to disk; deeper ones go
                             // through the resource writer.
                             if (!isResourceFile || resourcePath.IndexOf(TarPathSeparator) == -1) {
-                                using (var reposStream = File.OpenWrite(fileName.LocalPath)) {
-                                    reader.Read(reposStream);
+                                using (var fileStream = File.OpenWrite(fileName.LocalPath)) {
+                                    reader.Read(fileStream);
                                 }
                             }
                             else
