@@ -216,7 +216,7 @@ namespace Velocity.Shared.WinDesktop.Services
 					return _writerDisposable.GetDisposable();
 
 				_indexWriter = new IndexWriter(_directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, new LimitTokenCountAnalyzer(_analyzer, 25000)));
-					var WriterDisposable = _writerDisposable = new RefCountDisposable(Disposable.Create(() =>
+					var writerDisposable = _writerDisposable = new RefCountDisposable(Disposable.Create(() =>
 				{
 					lock (_writerLock)
 					{
@@ -235,7 +235,7 @@ namespace Velocity.Shared.WinDesktop.Services
 				{
 					// Drops the creator's own reference so only the returned handle keeps the
 					// writer alive.
-					WriterDisposable?.Dispose();
+					writerDisposable?.Dispose();
 				}
 			}
 		}
