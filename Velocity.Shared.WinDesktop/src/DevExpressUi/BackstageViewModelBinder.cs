@@ -146,20 +146,20 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi
 
                     _backstageViewControl.Controls.Add(content);
 
-                    var extendedBackstageViewTabItem = new BackstageViewTabItem
+                    var backstageViewTabItem = new BackstageViewTabItem
                     {
                         Caption = tabItem.Caption,
                         Tag = backstageItem,
                         ContentControl = content
                     };
-                    _backstageViewControl.Items.Add(extendedBackstageViewTabItem);
+                    _backstageViewControl.Items.Add(backstageViewTabItem);
                 }
 
                 var buttonItem = backstageItem as BackstageButtonItemViewModel;
 
                 if (buttonItem != null)
                 {
-                    var extendedBackstageViewButtonItem = new BackstageViewButtonItem
+                    var backstageViewButtonItem = new BackstageViewButtonItem
                     {
                         Caption = buttonItem.Caption,
                         Tag = buttonItem,
@@ -167,9 +167,9 @@ namespace Velocity.Shared.WinDesktop.DevExpressUi
                         Glyph = _imageSource.GetImage(buttonItem.ImageId, 16),
                         AllowGlyphSkinning = DefaultBoolean.True
                     };
-                    extendedBackstageViewButtonItem.ItemClick += ButtonItemClick;
+                    backstageViewButtonItem.ItemClick += ButtonItemClick;
 
-                    _backstageViewControl.Items.Add(extendedBackstageViewButtonItem);
+                    _backstageViewControl.Items.Add(backstageViewButtonItem);
                 }
 
                 // An item of any other type adds nothing.
