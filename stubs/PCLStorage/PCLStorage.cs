@@ -69,7 +69,7 @@ namespace PCLStorage
 
 	public class FileSystemFolder : IFolder
 	{
-		public FileSystemFolder(string path, bool isExisting)
+		public FileSystemFolder(string path, bool canDelete)
 		{
 			Path = path;
 		}

@@ -186,7 +186,7 @@ namespace Velocity.Tests
                 _path = path;
             }
 
-            public IFolder GetFolder(FolderId folderId) => new FileSystemFolder(_path, isExisting: true);
+            public IFolder GetFolder(FolderId folderId) => new FileSystemFolder(_path, canDelete: true);
             public Task<IFile> GetFileFromPathAsync(string path) => throw new NotSupportedException();
             public Task<IFolder> GetFolderFromPathAsync(string path) => throw new NotSupportedException();
             public Task<IFolder> GetOrCreateFolderFromPathAsync(string path) => throw new NotSupportedException();

@@ -14,8 +14,7 @@ namespace Velocity.Shared.WinDesktop.Services {
 		private Task _foldersCreated;
 
 		public void AddFolder(FolderId folderId, string path) {
-			// The folder is marked as existing before CreateFoldersAsync has made it.
-			_folders.Add(folderId, new FileSystemFolder(path, isExisting: true));
+			_folders.Add(folderId, new FileSystemFolder(path, canDelete: true));
 		}
 
 		public Task CreateFoldersAsync() {
